@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace IdleDefense
+{
+    public class A11SkillController : BaseSkillController
+    {
+    }
+}

@@ -1,0 +1,34 @@
+namespace IdleDefense
+{
+    /// <summary>
+    /// Death handler for enemies that grants loot and counts kills toward objectives.
+    /// </summary>
+    public class EnemyController : GameCharacterController
+    {
+        override protected void onCharacterGetDeath(GameCharacterController pKiller)
+        {
+            GameData gameData = GameData.getInstance();
+
+            gameData.getGamePlayGroup().onGoldReceivedInBattle();
+            var gameObject = LogicGeneral.dropItem(this);
+            // Only shows a notice when items really dropped; a null or empty result is skipped.
+            if (gameObject != null && gameObject.Count > 0)
+            {
+                MenuScene.instance.showNewItemsNotification(gameObject, null);
+            }
+            LogicGeneral.dropCrystal(this);
+
+            var objectiveGroup = gameData.getObjectiveGroup();
+            objectiveGroup.addAchievementCount(5, 1);
+            // Bosses also count toward boss achievements, daily quests and tracking, on top of the
+            // general kill count.
+            if (getData().isBoss())
+            {
+                objectiveGroup.addAchievementCount(13, 1);
+                objectiveGroup.addDailyQuestCount(4, 1);
+
+                gameData.getPlayTrackingGroup().bossKillCount++;
+            }
+        }
+    }
+}
