@@ -69,7 +69,7 @@ namespace IdleDefense
                 ProjectileBulletController projectile = mBulletPool.obtain().setIgnoreLiveTarget(true).setOnHitListener(onBulletHitGround);
                 // Passing finalPos.y as the ground level makes the bullet land at the target's
                 // height.
-                ProjectileBulletAttackController.fireBullet(projectile, atk, finalPos, Vector2.zero, finalPos.y);
+                ProjectileBulletAttackController.fireBullet(projectile, atk, finalPos, Vector2.zero, finalPos.y, null, false, null, true, false);
             }
         }
 

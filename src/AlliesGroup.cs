@@ -16,7 +16,7 @@ namespace IdleDefense
         {
             mUnlockedList = new List<CharacterData>();
             mAlliesList = new List<List<CharacterData>>();
-            CharacterDataParser.parser("Data/Allies", this);
+            CharacterDataParser.parser("Data/Allies", this, true);
         }
 
         public int getTotalAlliesType()

@@ -315,7 +315,7 @@ namespace IdleDefense
 
                 if (pAllIn)
                 {
-                    BigNumberAlpha inflatedCost = lcost;
+                    BigNumberAlpha inflatedCost = lcost + mData.calcUpgradeCost(targetLevel);
 
                     // Example: with costs 10, 12, 15 and 30 gold, the sums 10 and 22 can be paid
                     // but 37 cannot, so 22 is paid for two levels.

@@ -20,6 +20,13 @@ namespace IdleDefense
 		public const int EVENT_ATTACK = 6;
 		public const int TRIGGER_BONE = 7;
 		public const int ANIM_SKILL = 8;
+		public const int COLLAPSE = ANIM_DIE;
+		public const int POINT_ATK_2 = ANIM_SKILL;
+
+		public class TYPE
+		{
+			public const int SKILL_TRIGGER = ANIM_SKILL;
+		}
 
         /// <summary>
         /// Argument order must follow the constant indices 0 to 8.

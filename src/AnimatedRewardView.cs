@@ -79,7 +79,7 @@ namespace IdleDefense
             mRankUpParticle = CanvasFX.playStarFX(transform.position);
 
             // The tween id is kept so that a later show can cancel this highlight.
-            int lId = FXController.SingleHightLight(mImgBloom ,duration:0.25f);
+            int lId = FXController.SingleHightLight(mImgBloom ,0.25f);
             mCurrentTweenIds.Add(lId);
         }
 

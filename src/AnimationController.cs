@@ -129,7 +129,7 @@ namespace IdleDefense
 			}
 		}
 
-		public void playAnimation(int pAnimationId, bool pLoop, float pTimeScale, int pNextAnimationId, float pStartTimeInSeconds = 0, Action<string,string> pListener = null) {
+		public void playAnimation(int pAnimationId, bool pLoop = true, float pTimeScale = 1, int pNextAnimationId = AnimCfg.ANIM_NONE, float pStartTimeInSeconds = 0, Action<string,string> pListener = null) {
 			playAnimation (getAnimConfig().get (pAnimationId), pLoop, pTimeScale, getAnimConfig().get (pNextAnimationId), pStartTimeInSeconds, pListener);
 		}
 
@@ -137,7 +137,7 @@ namespace IdleDefense
 		/// Replaces the per-clip event listener even when the clip is not found, so a stale
 		/// listener never outlives the call.
 		/// </summary>
-		public void playAnimation(string pAnimationName, bool pLoop, float pTimeScale, string pNextAnimationName, float pStartTimeInSeconds = 0, Action<string,string> pListener = null) {
+		public void playAnimation(string pAnimationName, bool pLoop = true, float pTimeScale = 1, string pNextAnimationName = null, float pStartTimeInSeconds = 0, Action<string,string> pListener = null) {
 			mCurrentAnimationEventListener = pListener;
 			mSetUpTimeScale = pTimeScale;
 			if (mAnimation) {

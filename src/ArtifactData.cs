@@ -8,6 +8,11 @@ namespace IdleDefense
     /// </summary>
     public class ArtifactData : BaseItemData
     {
+        public class DETAIL_ATTRIBUTES
+        {
+            public const int RUNE = ID.BUFF_PRESTIGE_REWARD;
+        }
+
         ArtifactGroup mArtifactGroup;
 
         public ArtifactData(int pId, ArtifactGroup pArtifactGroup) : base(pId)

@@ -215,7 +215,7 @@ namespace IdleDefense
 		/// Crit bonus (effect 9) is applied first, then the general bonus (effect 4 plus the hero
 		/// bonus for heroes), so both compound.
 		/// </summary>
-		public DamageInfo calcReleaseDamage(AttackData pWeapon, bool pCalcCrit, bool pForceCrit = false) {
+		public DamageInfo calcReleaseDamage(AttackData pWeapon, bool pCalcCrit = false, bool pForceCrit = false) {
 			bool crit = pCalcCrit ? mCritAttackController.onAttack (getCharacter ()) : false;
 			crit = pForceCrit ? true : crit;
 			BigNumberAlpha finalDmg = pWeapon.getDamage (crit);
@@ -239,9 +239,7 @@ namespace IdleDefense
 				if (skillController) {
 					skillController.onReleaseDamage (mCurrentAttackTactics, crit, ref calcDamage);
 				}
-				// damageInfo.damage, not calcDamage, is passed, so changes the skill controller
-				// makes through ref do not reach the target.
-				releaseDamage (new AttackInfo (getCharacter(), damageInfo.damage, damageInfo.crit, false), mCurrentAttackTactics);
+				releaseDamage (new AttackInfo (getCharacter(), calcDamage, damageInfo.crit, false), mCurrentAttackTactics);
 				SoundManager.getInstance ().onCharacterAttack (getCharacter (), mCurrentAttackTactics.weapon);
 			}
 		}
@@ -375,7 +373,7 @@ namespace IdleDefense
 
 						// Alternatives are only unclaimed enemies, and only if this attacker is
 						// not the one nearest to its current target.
-						bool noEnemy = currentEnemyTarget == null || (enemy != currentEnemyTarget && enemy.getAttackController ().getEnemyCounterTotal () <= 0 && currentEnemyTarget.getAttackController().getNearestCounter() != this);
+						bool noEnemy = currentEnemyTarget == null || (enemy != currentEnemyTarget && enemy.getAttackController ().getEnemyCounterTotal () <= 0 && currentEnemyTarget.getAttackController().getNearestCounter() != mCharacter);
 						noEnemy = noEnemy || enemy == mHighPiorityTarget;
 						if (mForceSwitchTarget) {
 							// A forced switch replaces the rule: any enemy except the last one

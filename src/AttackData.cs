@@ -64,7 +64,7 @@ namespace IdleDefense
             return this.mBaseAttackSpeed;
         }
 
-        public BigNumberAlpha getDamage(bool pCrit)
+        public BigNumberAlpha getDamage(bool pCrit = false)
         {
             return (!pCrit) ? this.mDamage : this.mCritDamage;
         }

@@ -52,7 +52,7 @@ namespace IdleDefense
                         mBossInfo.setRemainBossHp("0");
                         mGameScene.gameManager.onBigBossDie();
                         mRunning = false;
-                        MenuScene.instance.showTimeOutScene(true);
+                        MenuScene.instance.showTimeOutScene(true, false, false);
                     }
                     else if (mRemainingSeconds <= 0)
                     {

@@ -9,7 +9,7 @@ namespace IdleDefense
 {
     /// <summary>
     /// Holds one BossFightInfo per unit of the boss group, in group order, and loads the reward
-    /// table from data/BossRewards.
+    /// table from Data/BossRewards.
     /// </summary>
     public class BossFightManager : DataGroup
     {
@@ -27,11 +27,9 @@ namespace IdleDefense
             int totalUnit = pBossGroup.getTotalUnit();
             for (int i = 0; i < totalUnit; i++)
             {
-                // Every info is created with id 0, so lookup by id matches only the first entry;
-                // use index or character id instead.
-                this.mInfoGroup.addData<BossFightInfo>(new BossFightInfo(0, this, pBossGroup.getUnitByIndex(i)));
+                this.mInfoGroup.addData<BossFightInfo>(new BossFightInfo(i, this, pBossGroup.getUnitByIndex(i)));
             }
-            this.mBossRewardList = JsonUtility.FromJson<BossRewardList>(ParserUtils.getTextContent("data/BossRewards", true));
+            this.mBossRewardList = JsonUtility.FromJson<BossRewardList>(ParserUtils.getTextContent("Data/BossRewards", true));
         }
 
         public BossFightInfo getBossFightInfoByIndex(int pIndex)

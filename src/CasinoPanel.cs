@@ -264,9 +264,7 @@ namespace IdleDefense
             List<RouletteStaticData> datas = gameData.getRoulettesData();
             int size = datas.Count;
 
-            // This is integer division, so the result is truncated. With 7 entries, the step is 51
-            // instead of 51.43, and the wheel never reaches a full 360°.
-            mAverageAngle = 360 / size;
+            mAverageAngle = 360f / size;
 
             mItemsOnWheel = new List<ItemOnWheel>();
             for (int i = 0; i < size; ++i)

@@ -564,7 +564,7 @@ namespace IdleDefense
                     mBiggestAttackData = data;
                 }
 
-                averageSpeed += data.getAttackSpeed();
+                averageSpeed += data.getAttackSpeed(0);
             }
 
             // With no attacks, or with attack speeds that sum to zero, the average keeps its

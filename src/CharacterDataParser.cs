@@ -31,7 +31,7 @@ namespace IdleDefense
                     rangedAttackData = AttackData.createRange(characterDataHelper.RangedAtk, characterDataHelper.RangedAtkPerLevel, characterDataHelper.RAtkSpeed, characterDataHelper.MinRange, characterDataHelper.MaxRange);
                 }
                 CharacterData characterData = CharacterData.create(characterDataHelper.ID, characterDataHelper.Name, characterDataHelper.BaseHP, characterDataHelper.HpPerLevel, characterDataHelper.Speed, characterDataHelper.MeleeDistance, characterDataHelper.Slot, characterDataHelper.RespawnTime, characterDataHelper.BaseBounty, characterDataHelper.BountyPerlevel, characterDataHelper.Rarity, characterDataHelper.Size, meleeAttackData, rangedAttackData, characterDataHelper.Type, characterDataHelper.BulletSpeed, characterDataHelper.BulletGravity, characterDataHelper.SkillBulletSpeed, characterDataHelper.SkillBulletGravity, characterDataHelper.DefaultState, pHero, characterDataHelper.Race, characterDataHelper.BaseCritChance);
-                characterData.setWaveToUnlock(characterDataHelper.WaveToUnlock).setUpgradeCost(characterDataHelper.BaseCost);
+                characterData.setCardType(characterDataHelper.CardType).setWaveToUnlock(characterDataHelper.WaveToUnlock).setUpgradeCost(characterDataHelper.BaseCost);
                 characterData.setSoundConfig(characterDataHelper.sfxSkill, characterDataHelper.sfxAtkRange, characterDataHelper.stxAtkMelee, characterDataHelper.sfxDie);
                 // Boss settings are applied only to entries that contain S1HP.
                 if (characterDataHelper.S1HP != null)

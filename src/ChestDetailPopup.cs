@@ -109,7 +109,7 @@ namespace IdleDefense
             {
                 this.imgCurrencyIcon.gameObject.SetActive(false);
                 txtChestCost.text = "OPEN";
-                buttonBuy.SwitchGreenButtonColor_M();
+                buttonBuy.SwitchGreenButtonColor_M(true);
             }
             else
             {
@@ -216,7 +216,7 @@ namespace IdleDefense
 
             if (currencyGroup.canPayGem(BigNumberAlpha.Create(mChestCost)))
             {
-                buttonBuy.SwitchPurpleButtonColor_M();
+                buttonBuy.SwitchPurpleButtonColor_M(true);
             }
             else
             {

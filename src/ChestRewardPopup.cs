@@ -418,7 +418,7 @@ namespace IdleDefense
       else if (reward.rewardType == RankingReward.ITEM)
       {
         ItemAtt itemAtt = GameData.getInstance().getItemAtt(reward.rewardId);
-        MenuScene.instance.showNewItemsNotification(reward.itemDic);
+        MenuScene.instance.showNewItemsNotification(reward.itemDic, null);
 
         mRewardCard.transform.localPosition = Vector2.zero;
         mRewardCard.transform.rotation = Quaternion.identity;
@@ -436,7 +436,7 @@ namespace IdleDefense
     IEnumerator iEPlayRankUpFX(CharacterData pData, int pRank)
     {
       SoundManager.PlayUISFX(SoundsCollection.KEY.card_rank_up);
-      int leanId = FXController.SingleHightLight(mImgProcessBarBloom);
+      int leanId = FXController.SingleHightLight(mImgProcessBarBloom, 0.7f);
       leanIds.Add(leanId);
       // Delay lets the bar highlight play before the card effect.
       yield return new WaitForSeconds(0.35f);//show for up effect

@@ -72,14 +72,14 @@ namespace IdleDefense
         /// With inCanvas false, returns the icon's matching point in the main camera, for effects
         /// that fly toward the counter from world space.
         /// </summary>
-        public Vector3 getGemIconPosition(bool inCanvas)
+        public Vector3 getGemIconPosition(bool inCanvas = false)
         {
             if (inCanvas)
                 return this.mImgGemIcon.transform.position;
             return CameraRenderer.instance.getCorrespondingPositionInMainCamera(this.mImgGemIcon.transform);
         }
 
-        public Vector3 getGoldIconPosition(bool inCanvas)
+        public Vector3 getGoldIconPosition(bool inCanvas = false)
         {
             if (inCanvas)
                 return this.mImgGoldIcon.transform.position;

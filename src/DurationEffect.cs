@@ -8,6 +8,8 @@ namespace IdleDefense
     /// </summary>
     public class DurationEffect
     {
+        public enum ABNORMAL_TYPE { POISON = ID.EFFECT_HP_REGEN }
+
         private int mId;
         private float mSecondsRemain = 0;
         private float mEffectPower;

@@ -97,7 +97,7 @@ namespace IdleDefense
                     if (!target.getCharacterState().isDead() && checkChance())
                     {
                         float actDuration = skillData.getDuration();
-                        (target.addEffect(getCharacter(), CharacterEffect.BURNING, actDuration, 0) as EffectHp).setInfo(character, effectDamage);
+                        (target.addEffect(getCharacter(), CharacterEffect.BURNING, actDuration, 0) as EffectHp).setInfo(character, effectDamage, false);
                         target.showBurnFx(actDuration);
                     }
                 }

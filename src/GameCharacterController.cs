@@ -331,7 +331,7 @@ namespace IdleDefense
             {
                 this.mCharacterData = pCharacterData;
 
-                mHealthController.resetData(mCharacterData.getHp());
+                mHealthController.resetData(mCharacterData.getHp(), null);
             }
             getAttackController().setCharacterData(pCharacterData);
             if (mSkillController != null && pResetSkill)
@@ -986,6 +986,7 @@ namespace IdleDefense
             }
 
             onCharacterGetDeath(pKiller);
+            RGame.getInstance().getEventDispatcher().raise(new GameCharacterDeath(this));
 
             SoundManager.getInstance().onCharacterDeath(this);
         }

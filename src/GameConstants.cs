@@ -136,6 +136,10 @@ namespace IdleDefense
         public const float ITEM_BASE_RANK_COST = 100;
         public const float RANK_COST_GROWTH = 1;
 
+        public const int ANIM_NAME_SKILL = AnimCfg.ANIM_SKILL;
+        public const string ANIM_NAME_APPEAR = "appear";
+        public const int MODE_BOSS = GameManager.GAME_MODE_BOSS;
+
         /// <summary>
         /// Fixed at 2. Nothing can change it at runtime.
         /// </summary>

@@ -74,6 +74,12 @@ namespace IdleDefense
         {
             Time.timeScale = 1;
             initGameCore();
+            // GameScene drops the payment instance when it is destroyed, so it is made again on
+            // every init, including the one after a cloud restore.
+            if (GamePayment.getInstance() == null)
+            {
+                GamePayment.newInstance();
+            }
             if (LoadingScene.instance != null)
             {
                 LoadingScene.instance.waitForConnection(true);
@@ -122,10 +128,6 @@ namespace IdleDefense
             if (RFirebaseManager.instance == null)
             {
                 gameObject.AddComponent<RFirebaseManager>();
-            }
-            if (GamePayment.getInstance() == null)
-            {
-                GamePayment.newInstance();
             }
         }
 

@@ -22,6 +22,11 @@ namespace IdleDefense
         public const int GAME_MODE_NORMAL = 0;
         public const int GAME_MODE_BOSS = 1;
 
+        public class GameMode
+        {
+            public const int Session = GAME_MODE_BOSS;
+        }
+
         private const string STAGE_LEADERBOARD_ID = "YOUR_LEADERBOARD_ID";
 
         public static GameManager instance
@@ -1213,7 +1218,7 @@ namespace IdleDefense
             // The new rune points come from the wave reached before mGameData.prestige() resets
             // progress, which is why this ordering is required.
             int newRunePoint = (int)LogicGeneral.calcRunePoint(currentWave, mGameData.getArtifactGroup().getAlliesArtifactBonus().getAttribute(8));
-            LogicGeneral.collectRewards(9, newRunePoint + currentRune);
+            LogicGeneral.collectRewards(9, newRunePoint + currentRune, -1, true);
             PowerUpData rageData = mGameData.getPowerUpGroup().getPowerUpById(4);
             rageData.addToStock(1);
             mRewardGroup.receivedRune();

@@ -1,5 +1,11 @@
 namespace IdleDefense {
 	public class ItemBonus : BonusData {
+		public const int GOLD_HOLDER = ID.BUFF_BOUNTY;
+		public const int BOSS_GOLD_HOLDER = ID.BUFF_BOSS_BOUNTY;
+		public const int CASTING_LUCK = ID.BUFF_SKILL_POWER;
+		public const int DEF = ID.BUFF_BLOCK;
+		public const int EVASION = ID.BUFF_EVASION;
+
 		float mGainPerStar;
 		
 		public ItemBonus() {}

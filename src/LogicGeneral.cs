@@ -482,7 +482,7 @@ namespace IdleDefense
         /// Runes are 5 per stage up to stage 30. Beyond that they are 400·((stage−30)/30)^1.25 +
         /// 150 with the bonus applied. Example: stage 60 gives 400 + 150 = 550 before the bonus.
         /// </summary>
-        public static float calcRunePoint(int pResetWave, float pBonusPercentage)
+        public static float calcRunePoint(int pResetWave, float pBonusPercentage = 0)
         {
             int stage = LogicGeneral.calcStage(pResetWave);
             // The multiply by 1f forces float division, so stages 31 to 59 give fractional values
@@ -569,7 +569,7 @@ namespace IdleDefense
         /// Rerolls an artifact's bonuses. Two bonuses are chosen, power is split 60/40 between
         /// them, and any overflow past a bonus limit moves to the other bonus.
         /// </summary>
-        public static void calcArtifactBonus(ArtifactData pArtifact, ArtifactGroup pArtifactGroup, bool pFirstTimeReroll)
+        public static void calcArtifactBonus(ArtifactData pArtifact, ArtifactGroup pArtifactGroup, bool pFirstTimeReroll = false)
         {
             //reset artifact info
             pArtifact.resetAllAtt();
@@ -2277,9 +2277,9 @@ namespace IdleDefense
 				case RewardUtils.C_BONUS_HERO_RARE:
 				case RewardUtils.C_BONUS_HERO_EPIC:
 				case RewardUtils.C_BONUS_HERO_NOMAL_RE:
-					return LogicGeneral.collectRewards(rewardType, rewardAmount, rewardId, false);
+					return LogicGeneral.collectRewards(rewardType, rewardAmount, rewardId, false, null, pFromMilestone);
 				default:
-					return LogicGeneral.collectRewards(rewardType, rewardAmount, rewardId, true);
+					return LogicGeneral.collectRewards(rewardType, rewardAmount, rewardId, true, null, pFromMilestone);
 			}
 		}
 

@@ -656,7 +656,7 @@ namespace IdleDefense
             showPanel(offlineGoldPopup);
         }
 
-        public void showPurchaseCharacterPanel(CharacterData pCharacterData, int pDailyOfferIndex)
+        public void showPurchaseCharacterPanel(CharacterData pCharacterData, int pDailyOfferIndex = -1)
         {
             purchaseCharacterPopup.setInfo(pCharacterData, pDailyOfferIndex);
             showPanel(purchaseCharacterPopup);

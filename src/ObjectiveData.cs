@@ -9,6 +9,11 @@ namespace IdleDefense
 	/// </summary>
 	public class ObjectiveData : DataGroup
 	{
+		public class AchivementType
+		{
+			public const int UsedPowerUp = ID.ID_ACHI_USE_POWER_UP_TIMES;
+		}
+
 		public OnProgressChangedDelegate onProgressChanged;
 		
 		public string name;

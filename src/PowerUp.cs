@@ -9,6 +9,8 @@ namespace IdleDefense{
 	/// other fields come from the table on every start.
 	/// </summary>
 	public class PowerUpData : DataGroup {
+		public enum PowerUpType { BONUS_RUNE = 4 }
+
 		public OnInfoChangedDelegate onInfoChanged;
 		public delegate void OnInfoChangedDelegate();
 
@@ -263,7 +265,7 @@ namespace IdleDefense{
 			return powerUps[UnityEngine.Random.Range(0 , powerUps.Count)];
 		}
 
-		public List<PowerUpData> getPowerupByType(int pType , bool pVisible)
+		public List<PowerUpData> getPowerupByType(int pType , bool pVisible = true)
 		{
 			List<PowerUpData> data = new List<PowerUpData>();
 			foreach(PowerUpData powerData in mDataGroup.getChildDatas())

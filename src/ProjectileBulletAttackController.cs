@@ -50,7 +50,7 @@ namespace IdleDefense
             }
         }
 
-        public void fireBullet(ProjectileBulletController pBullet, GameCharacterController pTarget, bool pHealing, BigNumberAlpha pDamage, bool pUseSkill, bool pCrit, float pScale = -1f)
+        public void fireBullet(ProjectileBulletController pBullet, GameCharacterController pTarget, bool pHealing, BigNumberAlpha pDamage, bool pUseSkill, bool pCrit = false, float pScale = -1f)
         {
             // A random jitter of up to ±0.1 on each axis spreads hits around the touch-rect
             // centre.
@@ -74,7 +74,7 @@ namespace IdleDefense
             return mBulletPools[pBulletIndex].obtain();
         }
 
-        public void fireBullet(ProjectileBulletController pBullet, Vector3 pTargetPosition, Vector2 pTargetVelocity, float pTargetY, GameCharacterController pIntendTarget, bool pHealing, BigNumberAlpha pDamage, bool pUseSkill, bool pCrit, float pScale = -1f)
+        public void fireBullet(ProjectileBulletController pBullet, Vector3 pTargetPosition, Vector2 pTargetVelocity, float pTargetY, GameCharacterController pIntendTarget, bool pHealing, BigNumberAlpha pDamage, bool pUseSkill, bool pCrit = false, float pScale = -1f)
         {
             fireBullet(pBullet, getCharacter(), pTargetPosition, pTargetVelocity, pTargetY, pIntendTarget, pHealing, pDamage, pUseSkill, pCrit, pScale);
         }

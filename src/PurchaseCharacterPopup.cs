@@ -405,7 +405,7 @@ namespace IdleDefense
             return lTimeTween;
         }
 
-        void updateCosts(Rarity rarity)
+        void updateCosts(int rarity)
         {
             if (mDailyOfferIndex < 0)
             {

@@ -21,15 +21,15 @@ namespace IdleDefense
                 {
                     hidePanel();
                     MenuScene.instance.showTimeOutScene(
-                        pIsNormal: false,
-                        pDraw: false,
-                        pFromQuitPopup: true);
+                        pVictory: false,
+                        pTimeOut: false,
+                        pSessionTimeOut: true);
                 }
                 else
                 {
                     hidePanel();
                     GameManager.instance.stopBossFight();
-                    GameManager.instance.startGame();
+                    GameManager.instance.startGame(GameManager.GAME_MODE_NORMAL);
                 }
             });
         }
@@ -43,7 +43,7 @@ namespace IdleDefense
         protected override void onDidHide()
         {
             base.onDidHide();
-            GameManager.instance.pauseGame();
+            GameManager.instance.pauseGame(false);
         }
 
         /// <summary>

@@ -138,13 +138,17 @@ namespace IdleDefense
 		}
 
 		/// <summary>
-		/// Returns without calling pOnFinished when not initialized or not logged in. It uploads
-		/// only when CompareDataToSave allows it and the server time is known.
+		/// Reports false when not initialized or not logged in. It uploads only when
+		/// CompareDataToSave allows it and the server time is known.
 		/// </summary>
 		public void writeGameData(string pGameData, int pHighestStage, int pResetTime, float pTotalInvest, int pCurrentStage, UnityAction<bool> pOnFinished)
 		{
 			if (!mInitialized || !Temp.loggedFirebaseData)
 			{
+				if (pOnFinished != null)
+				{
+					pOnFinished(false);
+				}
 				return;
 			}
 			if (!mBackupData.available)
@@ -201,6 +205,10 @@ namespace IdleDefense
 					}
 				});
 			}
+			else if (pOnFinished != null)
+			{
+				pOnFinished(false);
+			}
 		}
 
 		public void deleteGameData()
@@ -238,12 +246,13 @@ namespace IdleDefense
 		}
 
 		/// <summary>
-		/// Returns without invoking pCanSaveNow when there is no user id.
+		/// Answers false when there is no user id.
 		/// </summary>
 		public void CompareDataToSave(int pHighestStage, float pTotalInvest, int pResetTime, int pCurrentStage, UnityAction<bool> pCanSaveNow)
 		{
 			if (string.IsNullOrEmpty(Temp.loggedPlayServiceUserId))
 			{
+				pCanSaveNow(false);
 				return;
 			}
 			GetComparitionData(delegate

@@ -16,7 +16,11 @@ namespace IdleDefense
 
     public class RServer
     {
-        public const string URL_MAIN = "http://203.0.113.10";
+        /// <summary>
+        /// The game server's address, without a trailing slash. The start sets it before the
+        /// first request; the request URLs below are built from it when they are read.
+        /// </summary>
+        public static string URL_MAIN = "http://127.0.0.1:8765";
 
         public static string EMAIL_TO = "contact@mail.example";
         public static string EMAIL_CC_TO = string.Empty;
@@ -28,10 +32,10 @@ namespace IdleDefense
         public static string ID_UNITY_APP = string.Empty;
         public static string ID_AD_UNITY_VIDEO = string.Empty;
 
-        public const string URL_USE_GIFT_CODE = URL_MAIN + "/semi_heroes/player/useGiftCode";
-        public const string URL_LOGIN = URL_MAIN + "/semi_heroes/player/autologin";
-        public const string URL_GAME_CONFIG = URL_MAIN + "/semi_heroes/index/getconfig";
-        public const string URL_GET_DATE = URL_MAIN + "/semi_heroes/index/getdate";
+        public static string URL_USE_GIFT_CODE { get { return URL_MAIN + "/semi_heroes/player/useGiftCode"; } }
+        public static string URL_LOGIN { get { return URL_MAIN + "/semi_heroes/player/autologin"; } }
+        public static string URL_GAME_CONFIG { get { return URL_MAIN + "/semi_heroes/index/getconfig"; } }
+        public static string URL_GET_DATE { get { return URL_MAIN + "/semi_heroes/index/getdate"; } }
         
         /// <summary>
         /// is connection to server
@@ -213,6 +217,7 @@ namespace IdleDefense
             checkConnection((bool result) => {
                 if (result)
                 {
+                    checkGameConfig();
                     if (!string.IsNullOrEmpty(Temp.loggedPlayServiceUserId))
                     {
                         submitRequest(URL_LOGIN,

@@ -8,6 +8,10 @@ namespace IdleDefense
     /// </summary>
     public class RouletteStaticData
     {
+        public const int C_BONUS_HERO_NOMAL = RewardUtils.C_BONUS_HERO_NOMAL;
+        public const int C_BONUS_HERO_RARE = RewardUtils.C_BONUS_HERO_RARE;
+        public const int C_BONUS_HERO_EPIC = RewardUtils.C_BONUS_HERO_EPIC;
+
         public int id;
         public string name;
         public int rewardType;

@@ -302,7 +302,7 @@ namespace IdleDefense
         {
             SuperUI.instance.showProcessingLayer(true);
             RServer.submitRequestWithLogin(
-                "http://203.0.113.10/semi_heroes/player/useGiftCode",
+                RServer.URL_USE_GIFT_CODE,
                 new string[] {
                         "giftCode",
                         "playerId",

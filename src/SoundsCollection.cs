@@ -101,7 +101,9 @@ namespace IdleDefense {
             victory = 75,
             water_drop = 76,
             world_boss_growl = 77,
-            world_boss_idle_2 = 78
+            world_boss_idle_2 = 78,
+            boss_win = victory,
+            boss_lose = lose
         }
 
         public List<AudioClip> soundsList;

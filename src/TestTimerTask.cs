@@ -84,7 +84,7 @@ namespace IdleDefense
 
             StartCoroutine(removeNumber());
 
-            StarViewer.showStar(ref starView, mStar, starView);
+            StarViewer.showStar(ref starView, mStar, starView, transform);
             mStar++;
             if (mStar > 30)
             {

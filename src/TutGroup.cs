@@ -55,9 +55,8 @@ namespace IdleDefense
 			}
 			else
 			{
-				// A new id appends to the ids and ready arrays only, so the completed array can
-				// end up shorter than the ids array.
 				mTutIds.addValue(pId);
+				mTutCompleteStates.addValue(0);
 				mTutReady.addValue(1);
 			}
 			save();
@@ -72,10 +71,9 @@ namespace IdleDefense
 			}
 			else
 			{
-				// A new id appends to the ids and completed arrays only, so the ready array can
-				// end up shorter than the ids array.
 				mTutIds.addValue(pId);
 				mTutCompleteStates.addValue(1);
+				mTutReady.addValue(0);
 			}
 			save();
 			return this;

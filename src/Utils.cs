@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace IdleDefense
 {
-    public class Utils
+    public class Utils : ralderix.Utils
     {
         /// <summary>
         /// Grey icon names end in "D", e.g. id 3 gives "i_allies_3D".

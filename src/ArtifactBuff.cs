@@ -1,0 +1,10 @@
+namespace IdleDefense
+{
+    public enum ArtifactBuff
+    {
+        TIME_POWER_AUTO = ID.BUFF_TIME_POWER_UP_AUTO,
+        TIME_POWER_DAMAGE = ID.BUFF_TIME_POWER_UP_STRENGTH,
+        TIME_POWER_SPEED = ID.BUFF_TIME_POWER_UP_SPEEDUP,
+        TIME_POWER_GOLD = ID.BUFF_TIME_POWER_UP_GOLD_DROP
+    }
+}

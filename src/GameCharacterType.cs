@@ -1,0 +1,10 @@
+namespace IdleDefense
+{
+    public enum GameCharacterType
+    {
+        ALLIES,
+        ENEMY,
+        Hero = ALLIES,
+        MY_SIDE = ALLIES
+    }
+}

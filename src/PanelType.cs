@@ -1,0 +1,10 @@
+namespace IdleDefense
+{
+    public enum PanelType
+    {
+        None,
+        MainPanel,
+        Panel,
+        Popup
+    }
+}

@@ -1,0 +1,4 @@
+namespace ralderix
+{
+    public delegate bool ConditionalDelegate();
+}

@@ -1,0 +1,38 @@
+// Stand-in for UnityEngine.Input (Unity's engine, headless): a machine with no touch screen, mouse or keyboard,
+// so no touch, button or key is ever down.
+namespace UnityEngine
+{
+	public enum TouchPhase
+	{
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+
+	public enum KeyCode
+	{
+		None = 0,
+		Escape = 27
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public static class Input
+	{
+		private static readonly Touch[] sTouches = new Touch[0];
+
+		public static int touchCount => sTouches.Length;
+		public static Touch GetTouch(int index) => sTouches[index];
+		public static Vector3 mousePosition => Vector3.zero;
+		public static bool GetMouseButtonDown(int button) => false;
+		public static bool GetMouseButtonUp(int button) => false;
+		public static bool GetKeyDown(KeyCode key) => false;
+	}
+}
