@@ -324,7 +324,7 @@ namespace IdleDefense
         /// </summary>
         public long getFreeSpinCooldown()
         {
-            return mFreeSpinTask.isRunning() ? mFreeSpinTask.getRemainSeconds() : 0L;
+            return mFreeSpinTask.getRemainSeconds();
         }
 
         public void cooldownFreeSpin()

@@ -159,7 +159,7 @@ namespace IdleDefense
             yield return null;
             int[] ids = { TutGroup.TUT_INTRO, TutGroup.TUT_ACTIVE_SKILL, TutGroup.TUT_UPGRADE_HERO };
             TutGroup tutGroup = GameData.getInstance().getTutGroup();
-            for (int i = 0; i < ids.Length; i++)
+            for (int i = 0; i < ids.Length && mInstance == this; i++)
             {
                 launch(ids[i], 0f);
                 while (mInstance == this && !tutGroup.isTutCompleted(ids[i]))

@@ -13,13 +13,16 @@ namespace ralderix
         }
 
         /// <summary>
-        /// Unix seconds of the server clock, or 0 while the server date is unknown; asking starts
-        /// a date request then (RServer.getCurrentTime).
+        /// Unix seconds of the server clock, or 0 while RServer has no server date yet (its login
+        /// and getCurrentTime fetch it); asking starts no request.
         /// </summary>
         public long getCurrentServerSeconds()
         {
-            DateTime? serverTime = IdleDefense.RServer.getCurrentTime();
-            return serverTime.HasValue ? new DateTimeOffset(serverTime.Value).ToUnixTimeSeconds() : 0;
+            if (IdleDefense.RServer.severTime == null)
+            {
+                return 0;
+            }
+            return new DateTimeOffset(IdleDefense.RServer.severTime.Value.AddSeconds(IdleDefense.RServer.getEllapsedTime())).ToUnixTimeSeconds();
         }
 
         public DateTime getNow()

@@ -11,12 +11,12 @@ namespace ralderix
         /// <summary>
         /// A copy of pPrefab under pParent; by default it keeps its local placement.
         /// </summary>
-        public static T instantiate<T>(T pPrefab, Transform pParent, bool pWorldPositionStays = false) where T : Object
+        public static T instantiate<T>(this T pPrefab, Transform pParent, bool pWorldPositionStays = false) where T : Object
         {
             return Object.Instantiate(pPrefab, pParent, pWorldPositionStays);
         }
 
-        public static T instantiate<T>(T pPrefab, string pName, Transform pParent) where T : Object
+        public static T instantiate<T>(this T pPrefab, string pName, Transform pParent) where T : Object
         {
             T copy = Object.Instantiate(pPrefab, pParent, false);
             copy.name = pName;
@@ -33,7 +33,7 @@ namespace ralderix
         /// <summary>
         /// A missing component is skipped.
         /// </summary>
-        public static void setVisible(this Component pComponent, bool pVisible)
+        public static void setVisible<T>(this T pComponent, bool pVisible) where T : Component
         {
             if (pComponent != null)
             {

@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		private static System.Random sRandom = new System.Random();
 
-		public static void InitState(int seed) { sRandom = new System.Random(seed); }
-
 		// Upper bound excluded; returns min when max <= min.
 		public static int Range(int min, int max) => max <= min ? min : sRandom.Next(min, max);
 
@@ -16,16 +14,6 @@ namespace UnityEngine
 		public static float Range(float min, float max) => min + (max - min) * value;
 
 		public static float value => (float)(sRandom.Next(0, 16777217) / 16777216.0);
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double a = sRandom.NextDouble() * Math.PI * 2.0;
-				double r = Math.Sqrt(sRandom.NextDouble());
-				return new Vector2((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r));
-			}
-		}
 
 		// A uniformly random rotation.
 		public static Quaternion rotation

@@ -14,7 +14,5 @@ namespace UnityEngine
 
 		public Vector3 origin { get => mOrigin; set => mOrigin = value; }
 		public Vector3 direction { get => mDirection; set => mDirection = value.normalized; }
-
-		public Vector3 GetPoint(float distance) => mOrigin + mDirection * distance;
 	}
 }

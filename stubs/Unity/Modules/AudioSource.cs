@@ -31,7 +31,5 @@ namespace UnityEngine
 		}
 
 		public void Stop() { mPlaying = false; }
-
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
 	}
 }

@@ -8,17 +8,18 @@ namespace UnityEngine
 
 		public float aspect => (float)Screen.width / Screen.height;
 
-		// The enabled camera tagged "MainCamera"; with no scene to tag one, the first enabled camera.
+		// The enabled camera tagged "MainCamera". With no scene to tag one: the first enabled camera, else the
+		// first camera at all (a scene's camera may be an inactive placeholder here).
 		public static Camera main
 		{
 			get
 			{
 				Camera lFirst = null;
-				foreach (Camera lCamera in FindObjectsOfType<Camera>())
+				foreach (Object lObj in EngineLoop.findObjects(typeof(Camera), true, false))
 				{
-					if (!lCamera.isActiveAndEnabled) continue;
-					if (lCamera.CompareTag("MainCamera")) return lCamera;
-					if (lFirst == null) lFirst = lCamera;
+					Camera lCamera = (Camera)lObj;
+					if (lCamera.isActiveAndEnabled && lCamera.CompareTag("MainCamera")) return lCamera;
+					if (lFirst == null || !lFirst.isActiveAndEnabled && lCamera.isActiveAndEnabled) lFirst = lCamera;
 				}
 				return lFirst;
 			}

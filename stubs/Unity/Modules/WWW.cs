@@ -34,7 +34,6 @@ namespace UnityEngine
 
 		private readonly Task mTask;
 		private string mText;
-		private byte[] mBytes;
 		private string mError;
 
 		public WWW(string url) : this(url, (WWWForm)null)
@@ -52,8 +51,7 @@ namespace UnityEngine
 			{
 				using (HttpResponseMessage lResponse = pForm == null ? await sClient.GetAsync(pUrl) : await sClient.PostAsync(pUrl, pForm.toContent()))
 				{
-					mBytes = await lResponse.Content.ReadAsByteArrayAsync();
-					mText = Encoding.UTF8.GetString(mBytes);
+					mText = await lResponse.Content.ReadAsStringAsync();
 					if (!lResponse.IsSuccessStatusCode)
 					{
 						mError = (int)lResponse.StatusCode + " " + lResponse.ReasonPhrase;
@@ -70,7 +68,6 @@ namespace UnityEngine
 		public override bool keepWaiting => !mTask.IsCompleted;
 
 		public string text => isDone ? mText ?? "" : "";
-		public byte[] bytes => isDone ? mBytes ?? new byte[0] : new byte[0];
 		public string error => isDone ? mError : null;
 	}
 }

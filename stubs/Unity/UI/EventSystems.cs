@@ -9,9 +9,6 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData : BaseEventData
 	{
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public GameObject pointerEnter { get; set; }
 	}
 
 	public interface IEventSystemHandler
@@ -36,11 +33,6 @@ namespace UnityEngine.EventSystems
 	public interface IPointerExitHandler : IEventSystemHandler
 	{
 		void OnPointerExit(PointerEventData eventData);
-	}
-
-	public interface IPointerClickHandler : IEventSystemHandler
-	{
-		void OnPointerClick(PointerEventData eventData);
 	}
 
 	public interface IBeginDragHandler : IEventSystemHandler
