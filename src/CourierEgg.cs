@@ -31,7 +31,7 @@ namespace IdleDefense
         {
             float target = transform.position.y + 2f;
             mSkeleton.play(mIdleAnim);
-            mPhysic.Release(new Vector2(0, -8), target);
+            mPhysic.Release(new Vector2(0, -8), target, mPhysic.maxBounce, mPhysic.bounciness);
             mPhysic.onHitGround += onHitGround;
             // Sorting order is derived from the drop height, e.g. a target 2 units above gives
             // -FloorToInt(-2 * 1000) = 2000.

@@ -7,24 +7,15 @@ namespace Firebase.Auth
 	public class FirebaseUser
 	{
 		public string UserId { get; internal set; }
-		public bool IsAnonymous { get; internal set; }
 	}
 
 	public class FirebaseAuth
 	{
 		public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
 
-		public FirebaseUser CurrentUser { get; private set; }
-
 		public Task<FirebaseUser> SignInAnonymouslyAsync()
 		{
-			CurrentUser = new FirebaseUser { UserId = "anonymous", IsAnonymous = true };
-			return Task.FromResult(CurrentUser);
-		}
-
-		public void SignOut()
-		{
-			CurrentUser = null;
+			return Task.FromResult(new FirebaseUser { UserId = "anonymous" });
 		}
 	}
 }

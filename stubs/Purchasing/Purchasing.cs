@@ -32,7 +32,6 @@ namespace UnityEngine.Purchasing
 	{
 		public string id;
 		public string storeSpecificId;
-		public ProductType type;
 	}
 
 	public class ProductMetadata
@@ -47,11 +46,6 @@ namespace UnityEngine.Purchasing
 		public ProductMetadata metadata = new ProductMetadata();
 		public bool availableToPurchase = true;
 		public string receipt;
-
-		public bool hasReceipt
-		{
-			get { return !string.IsNullOrEmpty(receipt); }
-		}
 	}
 
 	public class ProductCollection
@@ -107,7 +101,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string pId, ProductType pType)
 		{
-			mProducts.Add(new ProductDefinition { id = pId, storeSpecificId = pId, type = pType });
+			mProducts.Add(new ProductDefinition { id = pId, storeSpecificId = pId });
 			return this;
 		}
 	}

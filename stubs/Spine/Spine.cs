@@ -22,7 +22,12 @@ namespace Spine
 
 	public class Event
 	{
-		public EventData Data;
+		public EventData data;
+
+		public EventData Data
+		{
+			get { return data; }
+		}
 	}
 
 	public class Skin
@@ -46,6 +51,7 @@ namespace Spine
 			{ "1turn2", new[] { "dust" } },
 			{ "2turn1", new[] { "dust" } },
 			{ "hit", new[] { "turnout" } },
+			{ "play", new[] { "end" } },
 		};
 
 		public static readonly SkeletonData nominal = new SkeletonData();
@@ -280,7 +286,7 @@ namespace Spine
 			}
 			foreach (string lName in lNames)
 			{
-				Event lEvent = new Event { Data = new EventData { name = lName } };
+				Event lEvent = new Event { data = new EventData { name = lName } };
 				pEntry.fireEvent(lEvent);
 				Event?.Invoke(pEntry, lEvent);
 				if (mTracks[pTrackIndex] != pEntry)
