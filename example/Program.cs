@@ -18,15 +18,7 @@ public static class Program
         Application.persistentDataPath = Path.GetFullPath(Environment.GetEnvironmentVariable("IDLEDEFENSE_SAVE") ?? "save");
         RServer.URL_MAIN = "http://127.0.0.1:8765";
 
-        // The first scene: GameInit first, as the base of every other instance.
-        SceneManager.registerScene("LoadingScene", () => createRoots(typeof(GameInit), typeof(PreloadManager), typeof(LoadingScene)));
-        // The game scene. The components that serialized fields reach and that must be live (they
-        // update, run coroutines or are looked up) come before the fields that reach them, so the
-        // fields get these objects; then the roots that no field reaches.
-        SceneManager.registerScene("GamePrototype", () => createRoots(
-            typeof(PoolsManager), typeof(CameraFollower), typeof(GameManager), typeof(GameUI), typeof(TutorialScene), typeof(WaveStateProgress),
-            typeof(GameScene), typeof(MenuScene), typeof(GiftsManager), typeof(SuperUI),
-            typeof(CanvasFX), typeof(ralderix.FXController), typeof(TransitionController), typeof(CameraRenderer)));
+        registerScenes();
         SceneManager.LoadScene("LoadingScene");
 
         for (float lTime = 0f; lTime < lSeconds && !EngineLoop.quitRequested; lTime += FRAME)
@@ -41,8 +33,24 @@ public static class Program
         EngineLoop.Quit();
     }
 
+    /// The scenes' root objects, as Unity would create them (the tests start the game through this too).
+    public static void registerScenes()
+    {
+        // The first scene: GameInit first, as the base of every other instance.
+        SceneManager.registerScene("LoadingScene", () => createRoots(typeof(GameInit), typeof(PreloadManager), typeof(LoadingScene)));
+        // The game scene. The components that serialized fields reach and that must be live (they
+        // update, run coroutines or are looked up) come before the fields that reach them, so the
+        // fields get these objects; then the roots that no field reaches.
+        SceneManager.registerScene("GamePrototype", () => createRoots(
+            typeof(PoolsManager), typeof(CameraFollower), typeof(GameManager), typeof(GameUI), typeof(TutorialScene), typeof(WaveStateProgress),
+            typeof(GameScene), typeof(MenuScene), typeof(GiftsManager), typeof(SuperUI),
+            typeof(CanvasFX), typeof(ralderix.FXController), typeof(TransitionController), typeof(CameraRenderer)));
+    }
+
+    /// A scene's fields that refer to the prefab collection asset get the one in Resources.
     static void createRoots(params Type[] pTypes)
     {
+        Resources.Load<PrefabCollection>("Collections/PrefabsCollection");
         foreach (Type lType in pTypes)
         {
             new GameObject(lType.Name).AddComponent(lType);

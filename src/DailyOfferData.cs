@@ -90,6 +90,7 @@ namespace IdleDefense
         /// </summary>
         public override void postLoad()
         {
+            mOffersCount = 0;
             foreach (var i in mNormalCardIds)
             {
                 if (i.getValue() != -1)

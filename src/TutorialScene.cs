@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ralderix;
 
 namespace IdleDefense
 {
@@ -153,31 +152,36 @@ namespace IdleDefense
         }
 
         /// <summary>
-        /// The box sits on the pAlign side of the frame, beyond the arrow. pBubble pops it once to
-        /// catch the eye.
+        /// The box sits on the pAlign side of the frame, beyond the arrow. With pPopIn it grows in
+        /// from nothing.
         /// </summary>
-        public void showMessage(string pMessage, FocusAlign pAlign, bool pBubble = false)
+        public void showMessage(string pMessage, FocusAlign pAlign, bool pPopIn = false)
         {
             Vector2 reach = mFocusFX.sizeDelta * 0.5f + mTutArrow.sizeDelta + mMessageBox.sizeDelta * 0.5f;
-            showMessage(mFocusFX.localPosition + toLocal(scaleBy(getDirection(pAlign), reach)), pMessage, pBubble);
+            showMessage(mFocusFX.localPosition + toLocal(scaleBy(getDirection(pAlign), reach)), pMessage, pPopIn);
         }
 
         /// <summary>
         /// pPosition is counted from the centre of the overlay.
         /// </summary>
-        public void showMessage(string pMessage, Vector2 pPosition, bool pBubble)
+        public void showMessage(string pMessage, Vector2 pPosition, bool pPopIn)
         {
-            showMessage(toLocal(pPosition), pMessage, pBubble);
+            showMessage(toLocal(pPosition), pMessage, pPopIn);
         }
 
-        private void showMessage(Vector3 pLocalPosition, string pMessage, bool pBubble)
+        private void showMessage(Vector3 pLocalPosition, string pMessage, bool pPopIn)
         {
             mTxtMessage.text = pMessage;
             mMessageBox.localPosition = pLocalPosition;
             setMessageVisible(true);
-            if (pBubble)
+            LeanTween.cancel(mMessageBox.gameObject);
+            mMessageBox.localScale = Vector3.one;
+            if (pPopIn)
             {
-                FXController.Bubble(mMessageBox, 0.3f);
+                LeanTween.value(mMessageBox.gameObject, 0f, 1f, 0.3f).setIgnoreTimeScale(true).setOnUpdate((float val) =>
+                {
+                    mMessageBox.localScale = Vector3.one * val;
+                });
             }
         }
 

@@ -52,7 +52,7 @@ namespace IdleDefense
 			{
 				mItemCraftInfo.addData(new ItemCraftInfo(i, i, this));
 			}
-			mItemBonus = BuffData.ZERO;
+			mItemBonus = new BuffData(0);
 			mArtifactBonus = BuffData.ZERO;
 		}
 

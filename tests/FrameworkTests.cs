@@ -9,14 +9,6 @@ namespace IdleDefense.Tests
     /// </summary>
     public class FrameworkTests : TestWorld
     {
-        private class HitEvent : GameEvent
-        {
-        }
-
-        private class HealEvent : GameEvent
-        {
-        }
-
         /// <summary>
         /// A save tree as GameData.newInstance builds it: children first, then key and saver.
         /// </summary>
@@ -37,26 +29,21 @@ namespace IdleDefense.Tests
             return lRoot;
         }
 
-        private static T get<T>(DataGroup pRoot, int pId) where T : FunData
-        {
-            return pRoot.getDataById<T>(pId);
-        }
-
         [Fact]
         public void saveTree_roundTripsThroughTheStore_backupRestores_clearWipes()
         {
             OneKeyDataSaver lSaver = OneKeyDataSaver.create("gD", PrefFileData.create());
             DataGroup lA = buildTree(lSaver);
-            get<IntegerData>(lA, 1).setValue(-42);
-            get<LongData>(lA, 2).setValue(1L << 40);
-            get<FloatData>(lA, 3).setValue(0.1f);
-            get<StringData>(lA, 4).setValue("a,b \"q\" é");
-            get<BoolData>(lA, 5).setValue(true);
+            lA.getDataById<IntegerData>(1).setValue(-42);
+            lA.getDataById<LongData>(2).setValue(1L << 40);
+            lA.getDataById<FloatData>(3).setValue(0.1f);
+            lA.getDataById<StringData>(4).setValue("a,b \"q\" é");
+            lA.getDataById<BoolData>(5).setValue(true);
             BigNumberAlpha lGold = BigNumberAlpha.Create("123456789012345678901234567890.5");
-            get<BigNumberData>(lA, 6).setValue(lGold);
-            get<IntArrayString>(lA, 7).addValue(3).addValue(-1);
+            lA.getDataById<BigNumberData>(6).setValue(lGold);
+            lA.getDataById<IntArrayString>(7).addValue(3).addValue(-1);
             // The nested child is keyed "g0.8.1"; it must not collide with the root's child 1.
-            get<IntegerData>(get<DataGroup>(lA, 8), 1).setValue(9);
+            lA.getDataById<DataGroup>(8).getDataById<IntegerData>(1).setValue(9);
             lA.save();
 
             // The game is closed and opened again: a new saver over the store's file.
@@ -64,23 +51,23 @@ namespace IdleDefense.Tests
             OneKeyDataSaver lSaver2 = OneKeyDataSaver.create("gD", PrefFileData.create());
             DataGroup lB = buildTree(lSaver2);
             lB.load();
-            Assert.Equal(-42, get<IntegerData>(lB, 1).getValue());
-            Assert.Equal(1L << 40, get<LongData>(lB, 2).getValue());
-            Assert.Equal(0.1f, get<FloatData>(lB, 3).getValue());
-            Assert.Equal("a,b \"q\" é", get<StringData>(lB, 4).getValue());
-            Assert.True(get<BoolData>(lB, 5).getValue());
-            Assert.Equal(lGold, get<BigNumberData>(lB, 6).getValue());
-            Assert.Equal(new List<int> { 3, -1 }, get<IntArrayString>(lB, 7).listValues());
-            Assert.Equal(9, get<IntegerData>(get<DataGroup>(lB, 8), 1).getValue());
+            Assert.Equal(-42, lB.getDataById<IntegerData>(1).getValue());
+            Assert.Equal(1L << 40, lB.getDataById<LongData>(2).getValue());
+            Assert.Equal(0.1f, lB.getDataById<FloatData>(3).getValue());
+            Assert.Equal("a,b \"q\" é", lB.getDataById<StringData>(4).getValue());
+            Assert.True(lB.getDataById<BoolData>(5).getValue());
+            Assert.Equal(lGold, lB.getDataById<BigNumberData>(6).getValue());
+            Assert.Equal(new List<int> { 3, -1 }, lB.getDataById<IntArrayString>(7).listValues());
+            Assert.Equal(9, lB.getDataById<DataGroup>(8).getDataById<IntegerData>(1).getValue());
 
             // Cloud backup and restore (RFirebaseManager / GameInit.iELoginFirebase).
             string lBackup = lSaver2.getFullDataContent();
-            get<IntegerData>(lB, 1).setValue(7);
+            lB.getDataById<IntegerData>(1).setValue(7);
             lB.save();
             lSaver2.saveTextContent(lBackup);
             lSaver2.loadTextContent();
             lB.load();
-            Assert.Equal(-42, get<IntegerData>(lB, 1).getValue());
+            Assert.Equal(-42, lB.getDataById<IntegerData>(1).getValue());
 
             // An incompatible save is wiped (GameInit): nothing is left and a new tree loads defaults.
             lSaver2.clearData();
@@ -88,9 +75,9 @@ namespace IdleDefense.Tests
             reopenStore();
             DataGroup lC = buildTree(OneKeyDataSaver.create("gD", PrefFileData.create()));
             lC.load();
-            Assert.Equal(5, get<IntegerData>(lC, 1).getValue());
-            Assert.Equal(new BigNumberAlpha(), get<BigNumberData>(lC, 6).getValue());
-            Assert.Equal(0, get<IntArrayString>(lC, 7).getTotalValues());
+            Assert.Equal(5, lC.getDataById<IntegerData>(1).getValue());
+            Assert.Equal(new BigNumberAlpha(), lC.getDataById<BigNumberData>(6).getValue());
+            Assert.Equal(0, lC.getDataById<IntArrayString>(7).getTotalValues());
         }
 
         [Fact]
@@ -173,16 +160,19 @@ namespace IdleDefense.Tests
         [Fact]
         public void bigNumber_kkkStringFollowsFormatUnit()
         {
-            // The suffixes of LogicGeneral.formatUnit: K, M, B, T, then AA at 16 digits, BB at 19,
-            // AAA at 94; the fraction is dropped.
-            Assert.Equal("999", BigNumberAlpha.Create("999.9").GetKKKString());
-            Assert.Equal("1.23K", BigNumberAlpha.Create(1234).GetKKKString());
-            Assert.Equal("123K", BigNumberAlpha.Create(123456).GetKKKString());
-            Assert.Equal("1.23M", BigNumberAlpha.Create(1234567).GetKKKString());
-            Assert.Equal("12.3T", BigNumberAlpha.Create("12345678901234").GetKKKString());
-            Assert.Equal("1.00AA", BigNumberAlpha.Ten.Pow(15).GetKKKString());
-            Assert.Equal("10.0BB", BigNumberAlpha.Ten.Pow(19).GetKKKString());
-            Assert.Equal("1.00AAA", BigNumberAlpha.Ten.Pow(93).GetKKKString());
+            // K, M, B, T, then AA at 16 digits, BB at 19, AAA at 94; the fraction is dropped.
+            string[,] lCases =
+            {
+                { "999.9", "999" }, { "1234", "1.23K" }, { "123456", "123K" }, { "1234567", "1.23M" },
+                { "12345678901234", "12.3T" }, { "1" + new string('0', 15), "1.00AA" },
+                { "1" + new string('0', 19), "10.0BB" }, { "1" + new string('0', 93), "1.00AAA" }
+            };
+            for (int i = 0; i < lCases.GetLength(0); i++)
+            {
+                BigNumberAlpha lValue = BigNumberAlpha.Create(lCases[i, 0]);
+                Assert.Equal(lCases[i, 1], lValue.GetKKKString());
+                Assert.Equal(lCases[i, 1], LogicGeneral.formatUnit(lValue.ToString()));
+            }
         }
 
         [Fact]
@@ -243,19 +233,19 @@ namespace IdleDefense.Tests
         {
             EventDispatcher lDispatcher = new EventDispatcher();
             List<string> lCalls = new List<string>();
-            EventDispatcher.EventDelegate<HitEvent> lFirst = pEvent => lCalls.Add("hit1");
+            EventDispatcher.EventDelegate<WorldChangedEvent> lFirst = pEvent => lCalls.Add("world1");
             lDispatcher.addListener(lFirst);
-            lDispatcher.addListener<HitEvent>(pEvent => lCalls.Add("hit2"));
-            lDispatcher.addListener<HealEvent>(pEvent => lCalls.Add("heal"));
-            lDispatcher.raise(new HitEvent());
-            Assert.Equal(new List<string> { "hit1", "hit2" }, lCalls);
+            lDispatcher.addListener<WorldChangedEvent>(pEvent => lCalls.Add("world2"));
+            lDispatcher.addListener<PrestigeEvent>(pEvent => lCalls.Add("prestige"));
+            lDispatcher.raise(new WorldChangedEvent());
+            Assert.Equal(new List<string> { "world1", "world2" }, lCalls);
 
             lCalls.Clear();
             lDispatcher.removeListener(lFirst);
             lDispatcher.removeListener(lFirst);
-            lDispatcher.raise(new HitEvent());
-            lDispatcher.raise(new HealEvent());
-            Assert.Equal(new List<string> { "hit2", "heal" }, lCalls);
+            lDispatcher.raise(new WorldChangedEvent());
+            lDispatcher.raise(new PrestigeEvent());
+            Assert.Equal(new List<string> { "world2", "prestige" }, lCalls);
         }
 
         [Fact]

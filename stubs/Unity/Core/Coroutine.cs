@@ -135,6 +135,10 @@ namespace UnityEngine
             {
                 return lOp.isDone;
             }
+            if (mWait is CustomYieldInstruction lCustom)
+            {
+                return !lCustom.keepWaiting;
+            }
             return true;
         }
 
@@ -167,12 +171,9 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                if (lTop is CustomYieldInstruction)
-                {
-                    return;
-                }
                 object lCurrent = lTop.Current;
-                if (lCurrent is IEnumerator lNested)
+                // A wait is first checked by the scheduler, after the code that started it has run on.
+                if (lCurrent is IEnumerator lNested && !(lCurrent is CustomYieldInstruction))
                 {
                     mStack.Push(lNested);
                     continue;

@@ -97,7 +97,8 @@ namespace UnityEngine
                     sDepth--;
                 }
             }
-            return asset(pType, pName);
+            // A scene's reference to an asset that Resources has loaded is that asset.
+            return Resources.loaded(pType) ?? asset(pType, pName);
         }
 
         private static GameObject newChild(string pName, GameObject pHost)

@@ -51,6 +51,18 @@ namespace UnityEngine
             return lAsset;
         }
 
+        internal static Object loaded(Type pType)
+        {
+            foreach (Object lAsset in sLoaded.Values)
+            {
+                if (pType.IsInstanceOfType(lAsset) && lAsset is ScriptableObject)
+                {
+                    return lAsset;
+                }
+            }
+            return null;
+        }
+
         internal static void clear()
         {
             sLoaded.Clear();
