@@ -25,9 +25,11 @@ namespace IdleDefense
         public void setCurrentBackground(int pBgIndex, int pGameMode)
         {
 
-            // Fails with an exception when no background is active yet, since the field starts
-            // null.
-            mCurrengBackground.SetActive(false);
+            // No background is active yet on the first call.
+            if (mCurrengBackground != null)
+            {
+                mCurrengBackground.SetActive(false);
+            }
             mCurrengBackground = null;
 
             mCurrentBackgroundIndex = pBgIndex;

@@ -75,6 +75,8 @@ namespace UnityEngine
             GameObject lCopy = new GameObject(pSource.name);
             lCopy.mActiveSelf = pSource.mActiveSelf;
             lCopy.tag = pSource.tag;
+            lCopy.mIsPlaceholder = pSource.mIsPlaceholder;
+            lCopy.mIsPrefabPlaceholder = pSource.mIsPrefabPlaceholder;
             pMap[pSource] = lCopy;
             RectTransform lFrom = (RectTransform)pSource.transform, lTo = (RectTransform)lCopy.transform;
             pMap[lFrom] = lTo;

@@ -11,6 +11,9 @@ namespace UnityEngine
         internal bool mActiveSelf = true;
         internal bool mDontDestroyOnLoad;
         internal bool mIsAsset;
+        // A blank stand-in for scene or prefab content (see Placeholders), and whether it is a prefab.
+        internal bool mIsPlaceholder;
+        internal bool mIsPrefabPlaceholder;
         private readonly RectTransform mTransform;
 
         public string tag = "Untagged";
@@ -107,6 +110,13 @@ namespace UnityEngine
                 {
                     return lC;
                 }
+            }
+            // What the missing scene or prefab would have carried: a blank component, for an engine
+            // type on any stand-in object, for any type on a stand-in prefab and its copies.
+            if (mIsPlaceholder && !pType.IsAbstract && !typeof(Transform).IsAssignableFrom(pType)
+                && (mIsPrefabPlaceholder || pType.Assembly == typeof(GameObject).Assembly))
+            {
+                return AddComponent(pType);
             }
             return null;
         }

@@ -104,6 +104,7 @@ namespace UnityEngine
         private static GameObject newChild(string pName, GameObject pHost)
         {
             GameObject lChild = new GameObject(pName);
+            lChild.mIsPlaceholder = true;
             lChild.SetActive(false);
             lChild.transform.SetParent(pHost.transform, false);
             return lChild;
@@ -121,6 +122,7 @@ namespace UnityEngine
                 }
                 GameObject lPrefab = new GameObject(pName);
                 lPrefab.mIsAsset = true;
+                lPrefab.mIsPlaceholder = lPrefab.mIsPrefabPlaceholder = true;
                 lPrefab.mDontDestroyOnLoad = true;
                 lPrefab.SetActive(false);
                 return pType == typeof(GameObject) ? lPrefab : (Object)lPrefab.AddComponent(pType);
