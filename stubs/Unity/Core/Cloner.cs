@@ -33,6 +33,12 @@ namespace UnityEngine
                 if (lPair.Key is Component && !(lPair.Key is Transform))
                 {
                     copyFields(lPair.Key, lPair.Value, lMap, 0);
+                    // A stand-in's fields left blank past the placeholder depth: a prefab's copy
+                    // is complete, so they are filled now, before it wakes.
+                    if (((Component)lPair.Value).gameObject.mIsPlaceholder)
+                    {
+                        Placeholders.fill((Component)lPair.Value);
+                    }
                     if (lPair.Key is Behaviour lB)
                     {
                         ((Behaviour)lPair.Value).enabled = lB.enabled;
@@ -40,6 +46,9 @@ namespace UnityEngine
                 }
             }
             lRoot.name = lSource.name + "(Clone)";
+            // A stand-in that the game copies was a template (a prefab, a scene row): the copy
+            // carries what the game asks of it, as a stand-in prefab's copy does.
+            lRoot.mIsPrefabPlaceholder |= lRoot.mIsPlaceholder;
 
             bool lActive = lRoot.mActiveSelf;
             lRoot.mActiveSelf = false;
@@ -77,6 +86,7 @@ namespace UnityEngine
             lCopy.tag = pSource.tag;
             lCopy.mIsPlaceholder = pSource.mIsPlaceholder;
             lCopy.mIsPrefabPlaceholder = pSource.mIsPrefabPlaceholder;
+            lCopy.mBlank = pSource.mBlank;
             pMap[pSource] = lCopy;
             RectTransform lFrom = (RectTransform)pSource.transform, lTo = (RectTransform)lCopy.transform;
             pMap[lFrom] = lTo;

@@ -207,7 +207,7 @@ namespace UnityEngine
             sendAll("OnApplicationPause", pPaused);
         }
 
-        /// The application quits: OnApplicationQuit on every live component, once.
+        /// The application quits: OnApplicationQuit on every live component, once, then OnDestroy.
         public static void Quit()
         {
             if (sQuitDone)
@@ -217,6 +217,15 @@ namespace UnityEngine
             sQuitDone = true;
             sQuitRequested = true;
             sendAll("OnApplicationQuit");
+            // Then every root object is destroyed, the newest first, as the player shuts down.
+            GameObject[] lObjects = sObjects.ToArray();
+            for (int i = lObjects.Length - 1; i >= 0; i--)
+            {
+                if (!lObjects[i].mDestroyed && lObjects[i].transform.parent == null)
+                {
+                    Lifecycle.destroy(lObjects[i]);
+                }
+            }
             PlayerPrefs.Save();
         }
 

@@ -14,6 +14,8 @@ namespace UnityEngine
         // A blank stand-in for scene or prefab content (see Placeholders), and whether it is a prefab.
         internal bool mIsPlaceholder;
         internal bool mIsPrefabPlaceholder;
+        // A placeholder whose activity the game has not set yet.
+        internal bool mBlank;
         private readonly RectTransform mTransform;
 
         public string tag = "Untagged";
@@ -63,6 +65,7 @@ namespace UnityEngine
 
         public void SetActive(bool pValue)
         {
+            mBlank = false;
             if (mActiveSelf == pValue)
             {
                 return;
@@ -137,7 +140,7 @@ namespace UnityEngine
         {
             List<Component> lResult = new List<Component>();
             collectInChildren(this, pType, lResult, pIncludeInactive, true);
-            return lResult.Count > 0 ? lResult[0] : null;
+            return lResult.Count > 0 ? lResult[0] : GetComponent(pType);
         }
 
         public T[] GetComponentsInChildren<T>(bool pIncludeInactive = false)

@@ -136,7 +136,34 @@ namespace UnityEngine
                         pReader.Skip();
                         return null;
                     }
-                    return (T)Placeholders.asset(pType, pReader.GetString());
+                    // A prefab written as "name:Component,Component" carries those components, as
+                    // the prefab did.
+                    string[] lParts = pReader.GetString().Split(':');
+                    T lAsset = (T)Placeholders.asset(pType, lParts[0]);
+                    GameObject lGo = lAsset as GameObject ?? (lAsset as Component)?.gameObject;
+                    for (int i = 1; i < lParts.Length && lGo != null; i++)
+                    {
+                        foreach (string lName in lParts[i].Split(','))
+                        {
+                            lGo.AddComponent(componentType(lName));
+                        }
+                    }
+                    return lAsset;
+                }
+
+                private static Type componentType(string pName)
+                {
+                    foreach (Assembly lAssembly in AppDomain.CurrentDomain.GetAssemblies())
+                    {
+                        foreach (Type lType in lAssembly.GetTypes())
+                        {
+                            if (lType.Name == pName && typeof(Component).IsAssignableFrom(lType))
+                            {
+                                return lType;
+                            }
+                        }
+                    }
+                    throw new ArgumentException("No component type " + pName);
                 }
 
                 public override void Write(Utf8JsonWriter pWriter, T pValue, JsonSerializerOptions pOptions)

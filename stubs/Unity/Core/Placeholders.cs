@@ -2,7 +2,8 @@
 // added, each serialized field that Unity would have filled from the scene gets a blank stand-in:
 // the live scene object for one of the game's own components, otherwise a new inactive child named
 // after the field carrying that component (filled the same way, a few levels deep), a blank asset
-// (Sprite, AudioClip, Material...), an empty list or array, an empty string, a new [Serializable] value.
+// (Sprite, AudioClip, Material...), a list or array of objects holding one blank one (other lists
+// empty), an empty string, a new [Serializable] value.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -44,13 +45,27 @@ namespace UnityEngine
             {
                 return "";
             }
-            if (pType.IsArray)
+            if (pType.IsArray || typeof(IList).IsAssignableFrom(pType))
             {
-                return Array.CreateInstance(pType.GetElementType(), 0);
-            }
-            if (typeof(IList).IsAssignableFrom(pType))
-            {
-                return Activator.CreateInstance(pType);
+                // A scene's list of objects holds at least one (a pool's template, a frame, a
+                // star): a blank one of its own, never a live scene object; other lists are empty.
+                Type lItem = pType.IsArray ? pType.GetElementType() : pType.IsGenericType ? pType.GetGenericArguments()[0] : typeof(object);
+                object lFirst = typeof(Object).IsAssignableFrom(lItem) ? create(lItem, pName, pHost, true, pNesting) : null;
+                if (pType.IsArray)
+                {
+                    Array lArray = Array.CreateInstance(lItem, lFirst == null ? 0 : 1);
+                    if (lFirst != null)
+                    {
+                        lArray.SetValue(lFirst, 0);
+                    }
+                    return lArray;
+                }
+                IList lList = (IList)Activator.CreateInstance(pType);
+                if (lFirst != null)
+                {
+                    lList.Add(lFirst);
+                }
+                return lList;
             }
             if (!typeof(Object).IsAssignableFrom(pType))
             {
@@ -65,6 +80,9 @@ namespace UnityEngine
             if (pType == typeof(GameObject) || pType == typeof(Transform) || pType == typeof(RectTransform))
             {
                 GameObject lChild = newChild(pName, pHost);
+                // Inactive until the game shows it, or puts an object under it (a container,
+                // active in the scene: see Transform.SetParent).
+                lChild.mBlank = true;
                 return pType == typeof(GameObject) ? (object)lChild : lChild.transform;
             }
             if (typeof(Component).IsAssignableFrom(pType))
@@ -90,7 +108,14 @@ namespace UnityEngine
                 sDepth++;
                 try
                 {
-                    return newChild(pName, pHost).AddComponent(pType);
+                    GameObject lChild = newChild(pName, pHost);
+                    // A scene's or prefab's renderer is shown (a Spine skeleton sits on one, or is
+                    // a UI graphic, and only plays while active).
+                    if (typeof(Renderer).IsAssignableFrom(pType) || typeof(Spine.Unity.SkeletonGraphic).IsAssignableFrom(pType))
+                    {
+                        lChild.SetActive(true);
+                    }
+                    return lChild.AddComponent(pType);
                 }
                 finally
                 {

@@ -66,6 +66,10 @@ namespace UnityEngine
             if (pParent != null)
             {
                 pParent.mChildren.Add(this);
+                if (pParent.gameObject.mBlank)
+                {
+                    pParent.gameObject.SetActive(true);
+                }
             }
             if (pWorldPositionStays)
             {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input (Unity's engine, headless): a machine with no touch screen, mouse or keyboard,
-// so no touch, button or key is ever down.
+// so no touch, button or key is ever down, except the tap a test asks for (Input.tapForTest).
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -30,7 +30,15 @@ namespace UnityEngine
 		public static int touchCount => sTouches.Length;
 		public static Touch GetTouch(int index) => sTouches[index];
 		public static Vector3 mousePosition => Vector3.zero;
-		public static bool GetMouseButtonDown(int button) => false;
+		private static int sTapFrame = -1;
+
+		/// Test hook (only a test calls it): the left button goes down during the next frame, as a tap.
+		public static void tapForTest()
+		{
+			sTapFrame = Time.frameCount + 1;
+		}
+
+		public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == sTapFrame;
 		public static bool GetMouseButtonUp(int button) => false;
 		public static bool GetKeyDown(KeyCode key) => false;
 	}
