@@ -26,11 +26,26 @@ namespace GameServer
         public static void Main(string[] pArgs)
         {
             int port = pArgs.Length > 0 ? int.Parse(pArgs[0]) : 8765;
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
+            HttpListener listener = serve(port);
             Console.WriteLine("GameServer listening on http://127.0.0.1:" + port + "/");
-            new Thread(() => { while (Console.In.Read() >= 0) { } listener.Stop(); }) { IsBackground = true }.Start();
+            while (Console.In.Read() >= 0) { }
+            listener.Stop();
+        }
+
+        /// <summary>
+        /// Answers on 127.0.0.1:pPort from a background thread until the listener is stopped.
+        /// </summary>
+        public static HttpListener serve(int pPort)
+        {
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + pPort + "/");
+            listener.Start();
+            new Thread(() => answerAll(listener)) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        static void answerAll(HttpListener listener)
+        {
             while (listener.IsListening)
             {
                 HttpListenerContext context;

@@ -10,7 +10,8 @@ public class LeanTweenPath : MonoBehaviour
 
 	private Transform[] nodes()
 	{
-		if (pts == null || pts.Length == 0)
+		// Fewer than one curve's four nodes: the scene's blank stand-in, not a layout.
+		if (pts == null || pts.Length < 4)
 		{
 			pts = new Transform[4];
 			for (int i = 0; i < pts.Length; i++)

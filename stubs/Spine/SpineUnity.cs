@@ -94,9 +94,11 @@ namespace Spine.Unity
 			Initialize(false);
 		}
 
+		// On real time: the game stops game time (Time.timeScale 0) while its UI skeletons play,
+		// e.g. an intro that ends only on its skeleton's "end" event.
 		void Update()
 		{
-			AnimationState.Update(Time.deltaTime * timeScale);
+			AnimationState.Update(Time.unscaledDeltaTime * timeScale);
 		}
 	}
 

@@ -1,7 +1,8 @@
 // Stand-in for Unity's engine (headless): JsonUtility, handing on to System.Text.Json with Unity's
 // rules: public and [SerializeField] fields (base classes included), arrays, lists, nested
 // [Serializable] values, classes without a parameterless constructor. An engine object is written
-// as its name and read back as a blank asset of that name.
+// as its name and read back as a blank asset of that name (a prefab written as an object carries
+// the components it names).
 using System;
 using System.Reflection;
 using System.Text.Json;
@@ -131,24 +132,27 @@ namespace UnityEngine
             {
                 public override T Read(ref Utf8JsonReader pReader, Type pType, JsonSerializerOptions pOptions)
                 {
+                    if (pReader.TokenType == JsonTokenType.StartObject)
+                    {
+                        // A prefab written {"name": ..., "components": {"Type": {fields}}} carries
+                        // those components with those serialized fields, as the prefab did.
+                        using (JsonDocument lDoc = JsonDocument.ParseValue(ref pReader))
+                        {
+                            T lAsset = (T)Placeholders.asset(pType, lDoc.RootElement.GetProperty("name").GetString());
+                            GameObject lGo = lAsset as GameObject ?? (lAsset as Component)?.gameObject;
+                            foreach (JsonProperty lC in lDoc.RootElement.GetProperty("components").EnumerateObject())
+                            {
+                                FromJsonOverwrite(lC.Value.GetRawText(), lGo.AddComponent(componentType(lC.Name)));
+                            }
+                            return lAsset;
+                        }
+                    }
                     if (pReader.TokenType != JsonTokenType.String)
                     {
                         pReader.Skip();
                         return null;
                     }
-                    // A prefab written as "name:Component,Component" carries those components, as
-                    // the prefab did.
-                    string[] lParts = pReader.GetString().Split(':');
-                    T lAsset = (T)Placeholders.asset(pType, lParts[0]);
-                    GameObject lGo = lAsset as GameObject ?? (lAsset as Component)?.gameObject;
-                    for (int i = 1; i < lParts.Length && lGo != null; i++)
-                    {
-                        foreach (string lName in lParts[i].Split(','))
-                        {
-                            lGo.AddComponent(componentType(lName));
-                        }
-                    }
-                    return lAsset;
+                    return (T)Placeholders.asset(pType, pReader.GetString());
                 }
 
                 private static Type componentType(string pName)

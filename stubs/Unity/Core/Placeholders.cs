@@ -48,9 +48,10 @@ namespace UnityEngine
             if (pType.IsArray || typeof(IList).IsAssignableFrom(pType))
             {
                 // A scene's list of objects holds at least one (a pool's template, a frame, a
-                // star): a blank one of its own, never a live scene object; other lists are empty.
+                // star): a blank one of its own, never a live scene object; so does a list of
+                // strings (a toggle's labels, beside its list of texts); other lists are empty.
                 Type lItem = pType.IsArray ? pType.GetElementType() : pType.IsGenericType ? pType.GetGenericArguments()[0] : typeof(object);
-                object lFirst = typeof(Object).IsAssignableFrom(lItem) ? create(lItem, pName, pHost, true, pNesting) : null;
+                object lFirst = typeof(Object).IsAssignableFrom(lItem) || lItem == typeof(string) ? create(lItem, pName, pHost, true, pNesting) : null;
                 if (pType.IsArray)
                 {
                     Array lArray = Array.CreateInstance(lItem, lFirst == null ? 0 : 1);
@@ -95,7 +96,10 @@ namespace UnityEngine
                 {
                     foreach (Object lLive in EngineLoop.findObjects(pType, true, false))
                     {
-                        if (!isAsset(((Component)lLive).gameObject))
+                        // Not the blank made for another field of this object (three toggles of
+                        // one panel are three objects).
+                        GameObject lLiveGo = ((Component)lLive).gameObject;
+                        if (!isAsset(lLiveGo) && !(lLiveGo.mIsPlaceholder && lLiveGo.transform.parent == pHost.transform))
                         {
                             return lLive;
                         }

@@ -65,6 +65,11 @@ namespace UnityEngine
 
         internal static void clear()
         {
+            // Gone with the engine, so what the game keeps of them compares equal to null.
+            foreach (Object lAsset in sLoaded.Values)
+            {
+                lAsset.mDestroyed = true;
+            }
             sLoaded.Clear();
         }
 

@@ -87,6 +87,15 @@ namespace UnityEngine
 
         public Transform GetChild(int pIndex)
         {
+            // A stand-in's child that the missing scene or prefab had (an icon in a button): a
+            // blank one, made when asked for, carrying the components asked of it.
+            while (gameObject.mIsPlaceholder && pIndex >= mChildren.Count)
+            {
+                GameObject lChild = new GameObject("child" + mChildren.Count);
+                lChild.mIsPlaceholder = true;
+                lChild.transform.mParent = this;
+                mChildren.Add(lChild.transform);
+            }
             return mChildren[pIndex];
         }
 
