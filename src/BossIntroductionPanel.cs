@@ -48,7 +48,7 @@ namespace IdleDefense
 
             for (int i = 0; i < lTotal; i++) {
 
-                BossInfoShow lBossInfo = mBossesInfo.obtain (mBossesInfo[0].transform);
+                BossInfoShow lBossInfo = mBossesInfo.obtain (mBossesInfo[0].transform.parent);
 
                 BossFightInfo lData = mBossFightManager.getBossFightInfoByIndex (i);
 

@@ -385,7 +385,6 @@ namespace IdleDefense
 
             wheelAnimation.run();
             SoundManager.PlayUISFX(SoundsCollection.KEY.casino_spin_slash);
-            System.Console.WriteLine("DBGX spin start t=" + Time.time);
             LeanTween.value(0f, 1f, 6f).setOnUpdate((float val) =>
             {
                 showHightLightPiece();
@@ -402,11 +401,9 @@ namespace IdleDefense
                 previousAngle = angle;
             }).setOnComplete(() =>
             {
-                System.Console.WriteLine("DBGX spin end t=" + Time.time);
                 wheelAnimation.stop();
                 showHightLightPiece();
                 StartCoroutine(iEShowReward());
-                System.Console.WriteLine("DBGX coroutine started");
             });
         }
 
@@ -416,9 +413,7 @@ namespace IdleDefense
         /// </summary>
         private IEnumerator iEShowReward()
         {
-            System.Console.WriteLine("DBGX reward wait t=" + Time.time);
             yield return new WaitForSeconds(1f);
-            System.Console.WriteLine("DBGX reward go t=" + Time.time);
             GameData gameData = GameData.getInstance();
             int rewardType = mRouletteReward.rewardType;
 

@@ -161,6 +161,13 @@ namespace IdleDefense
             TutGroup tutGroup = GameData.getInstance().getTutGroup();
             for (int i = 0; i < ids.Length && mInstance == this; i++)
             {
+                // The skill step stops time at once and points at the first hero's skill, which
+                // casts only once that hero has walked onto the field.
+                List<GameCharacterController> troops = mGameManager.getAliveTroops();
+                while (ids[i] == TutGroup.TUT_ACTIVE_SKILL && mInstance == this && !(troops.Count > 0 && troops[0].canBeTarget()))
+                {
+                    yield return null;
+                }
                 launch(ids[i], 0f);
                 while (mInstance == this && !tutGroup.isTutCompleted(ids[i]))
                 {

@@ -92,7 +92,8 @@ namespace UnityEngine
                 {
                     return null;
                 }
-                if (!pAsset && pType.Assembly != typeof(Object).Assembly)
+                // A prefab refers to its own parts, never to a scene's objects.
+                if (!pAsset && !pHost.mIsPrefabPlaceholder && pType.Assembly != typeof(Object).Assembly)
                 {
                     foreach (Object lLive in EngineLoop.findObjects(pType, true, false))
                     {
@@ -114,8 +115,10 @@ namespace UnityEngine
                 {
                     GameObject lChild = newChild(pName, pHost);
                     // A scene's or prefab's renderer is shown (a Spine skeleton sits on one, or is
-                    // a UI graphic, and only plays while active).
-                    if (typeof(Renderer).IsAssignableFrom(pType) || typeof(Spine.Unity.SkeletonGraphic).IsAssignableFrom(pType))
+                    // a UI graphic, and only plays while active); so are the parts of a copy the
+                    // game made of a prefab (an egg falls on its physics).
+                    if (typeof(Renderer).IsAssignableFrom(pType) || typeof(Spine.Unity.ISkeletonAnimation).IsAssignableFrom(pType)
+                        || pHost.mIsPrefabPlaceholder && !isAsset(pHost))
                     {
                         lChild.SetActive(true);
                     }
