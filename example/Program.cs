@@ -41,10 +41,15 @@ public static class Program
         // The game scene. The components that serialized fields reach and that must be live (they
         // update, run coroutines or are looked up) come before the fields that reach them, so the
         // fields get these objects; then the roots that no field reaches.
-        SceneManager.registerScene("GamePrototype", () => createRoots(
-            typeof(PoolsManager), typeof(CameraFollower), typeof(GameManager), typeof(GameUI), typeof(TutorialScene), typeof(WaveStateProgress),
-            typeof(GameScene), typeof(MenuScene), typeof(GiftsManager), typeof(SuperUI),
-            typeof(CanvasFX), typeof(ralderix.FXController), typeof(TransitionController), typeof(CameraRenderer)));
+        SceneManager.registerScene("GamePrototype", () =>
+        {
+            createRoots(
+                typeof(PoolsManager), typeof(CameraFollower), typeof(GameManager), typeof(GameUI), typeof(TutorialScene), typeof(WaveStateProgress),
+                typeof(GameScene), typeof(MenuScene), typeof(GiftsManager), typeof(SuperUI),
+                typeof(CanvasFX), typeof(ralderix.FXController), typeof(TransitionController), typeof(CameraRenderer));
+            // The effects layer sits in the menu's canvas, above the other UI.
+            UnityEngine.Object.FindObjectOfType<CanvasFX>().transform.SetParent(MenuScene.instance.transform, false);
+        });
     }
 
     /// A scene's fields that refer to the prefab collection asset get the one in Resources.

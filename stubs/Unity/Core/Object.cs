@@ -140,7 +140,20 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type pType)
         {
-            return EngineLoop.findObjects(pType, false, true) is var lList && lList.Count > 0 ? lList[0] : null;
+            if (EngineLoop.findObjects(pType, false, true) is var lList && lList.Count > 0)
+            {
+                return lList[0];
+            }
+            // A scene's blank that nothing turns on (a HUD the scene shows from the start) is found
+            // while inactive too; a blank prefab is not.
+            foreach (Object lObj in EngineLoop.findObjects(pType, true, false))
+            {
+                if (lObj is Component lC && lC.gameObject.mIsPlaceholder && !Placeholders.isAsset(lC.gameObject))
+                {
+                    return lObj;
+                }
+            }
+            return null;
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object

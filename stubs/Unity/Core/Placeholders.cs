@@ -98,9 +98,12 @@ namespace UnityEngine
                     foreach (Object lLive in EngineLoop.findObjects(pType, true, false))
                     {
                         // Not the blank made for another field of this object (three toggles of
-                        // one panel are three objects).
+                        // one panel are three objects), nor a part of another blank (the slots of
+                        // one card are not those of the next).
                         GameObject lLiveGo = ((Component)lLive).gameObject;
-                        if (!isAsset(lLiveGo) && !(lLiveGo.mIsPlaceholder && lLiveGo.transform.parent == pHost.transform))
+                        Transform lLiveParent = lLiveGo.transform.parent;
+                        if (!isAsset(lLiveGo) && !(lLiveGo.mIsPlaceholder && lLiveParent != null
+                            && (lLiveParent == pHost.transform || lLiveParent.gameObject.mIsPlaceholder)))
                         {
                             return lLive;
                         }
@@ -113,7 +116,8 @@ namespace UnityEngine
                 sDepth++;
                 try
                 {
-                    GameObject lChild = newChild(pName, pHost);
+                    // A UI graphic (a text, an image) sits in a frame of its own, as in a prefab.
+                    GameObject lChild = newChild(pName, typeof(UI.Graphic).IsAssignableFrom(pType) ? frame(pName, pHost) : pHost);
                     // A scene's or prefab's renderer is shown (a Spine skeleton sits on one, or is
                     // a UI graphic, and only plays while active); so are the parts of a copy the
                     // game made of a prefab (an egg falls on its physics).
@@ -131,6 +135,13 @@ namespace UnityEngine
             }
             // A scene's reference to an asset that Resources has loaded is that asset.
             return Resources.loaded(pType) ?? asset(pType, pName);
+        }
+
+        private static GameObject frame(string pName, GameObject pHost)
+        {
+            GameObject lFrame = newChild(pName + "Frame", pHost);
+            lFrame.SetActive(true);
+            return lFrame;
         }
 
         private static GameObject newChild(string pName, GameObject pHost)

@@ -1,0 +1,262 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using ralderix;
+
+namespace IdleDefense.Tests
+{
+    /// <summary>
+    /// Jobs 9, 10, 11, 12 and 16: power-ups, artifacts, prestige, boss mode and offline gold.
+    /// </summary>
+    public class ProgressTests : GameTest
+    {
+        /// The serialized button named pName under pHost (stand-in children are named after their field).
+        static Button button(Component pHost, string pName)
+        {
+            return pHost.GetComponentsInChildren<Button>(true).First(b => b.name == pName);
+        }
+
+        /// Starts the game for a player past the tutorials: each is marked done, as such a player's
+        /// save holds, and one already waiting for the player's tap (the intro) gets it.
+        static void startPastTutorials()
+        {
+            Assert.True(startGame());
+            TutGroup tutorials = GameData.getInstance().getTutGroup();
+            for (int i = TutGroup.TUT_ACTIVE_SKILL; i <= TutGroup.TUT_LEVEL_UP_ITEM; i++)
+            {
+                tutorials.setTutCompleted(i);
+            }
+            Assert.True(stepUntil(() =>
+            {
+                Input.tapForTest();
+                return !TutorialManager.getInstance().isProcessing();
+            }));
+        }
+
+        /// Does pAction, which starts the stage transition. Its clip is an Animator's, whose events
+        /// the stand-in doesn't fire: they are fired here as Unity's Animator would. First the end
+        /// of a clip still showing (the opening one, after the first start's intro); then, once the
+        /// game has started the new clip, onNewWorldStart (screen closed: the game restarts its
+        /// battle) and onNewWorldAnimEnd.
+        static void withStageTransition(System.Action pAction)
+        {
+            StageTransitionFXController fx = SuperUI.instance.stageTransitionFX;
+            Assert.True(stepUntil(() => !SuperUI.instance.introManager.gameObject.activeSelf));
+            if (fx.gameObject.activeSelf)
+            {
+                fx.fxListener.onNewWorldAnimEnd();
+            }
+            pAction();
+            Assert.True(stepUntil(() => fx.gameObject.activeSelf, 300));
+            fx.fxListener.onNewWorldStart();
+            fx.fxListener.onNewWorldAnimEnd();
+        }
+
+        // Job 9: a power-up used from stock, then bought with gems, runs its timer (stacking) and
+        // speeds the game up; the gold power-up pays its gold at once.
+        [Fact]
+        public void powerUpUsedFromStockOrBoughtWithGemsRunsItsTimer()
+        {
+            startPastTutorials();
+            GameData data = GameData.getInstance();
+            CurrencyGroup currency = data.getCurrencyGroup();
+            PowerUpGroup powerUps = data.getPowerUpGroup();
+            PowerUpData speed = powerUps.getPowerupByType((int)PowerUpTypes.GAME_SPEED)[0];
+            speed.addToStock(1);
+            currency.addGem(BigNumberAlpha.Create(speed.getGemPrice()));
+            MenuScene.instance.showStorePanel();
+            step();
+            Button speedButton = button(MenuScene.instance.storePanel.getReadyPowerUp(), "mBtnBuy");
+
+            speedButton.onClick.Invoke();
+            TimerTask timer = powerUps.getTimerTaskByType((int)PowerUpTypes.GAME_SPEED);
+            int seconds = speed.getSecondsDuration();
+            Assert.Equal(0, speed.getQuantityInStock());
+            Assert.Equal(speed.getGemPrice().ToString(), currency.getCurrentGem());
+            Assert.InRange(timer.getRemainSeconds(), seconds - 1, seconds);
+            step();
+            Assert.Equal(2f, GameProperties.getInstance().getGameSpeed());
+
+            speedButton.onClick.Invoke();
+            Assert.Equal("0", currency.getCurrentGem());
+            Assert.InRange(timer.getRemainSeconds(), 2 * seconds - 2, 2 * seconds);
+
+            PowerUpData gold = powerUps.getPowerupByType((int)PowerUpTypes.GOLD)[0];
+            gold.addToStock(1);
+            string goldBefore = currency.getCurrentGold();
+            button(MenuScene.instance.storePanel.getReadyPowerUp(), "mBtnBuy").onClick.Invoke();
+            Assert.Equal(0, gold.getQuantityInStock());
+            Assert.True(BigNumberAlpha.Create(currency.getCurrentGold()).CompareTo(BigNumberAlpha.Create(goldBefore)) > 0);
+        }
+
+        /// The artifact scene's cards in slot order (each row holds five).
+        static ArtifactCard[] artifactSlots()
+        {
+            return MenuScene.instance.artifactScene.artifactView.artifactContentPanel.GetComponentsInChildren<ArtifactRowList>(true)
+                .SelectMany(r => r.getCardsArray()).ToArray();
+        }
+
+        /// pTotal holds each bonus of pArtifact (the only artifact).
+        static void assertBonusOf(ArtifactData pArtifact, BuffData pTotal)
+        {
+            BuffData buff = pArtifact.getBaseBuffData();
+            Assert.NotEmpty(buff.getAttIdList());
+            foreach (int id in buff.getAttIdList())
+            {
+                Assert.Equal(buff.getAttribute(id), pTotal.getAttribute(id));
+            }
+        }
+
+        // Job 10: an artifact unlocked with runes, a slot bought with gems, a reroll paid with
+        // runes and taken; the allies' bonus follows the artifact.
+        [Fact]
+        public void artifactUnlockedWithRunesSlotBoughtWithGemsAndRerolled()
+        {
+            startPastTutorials();
+            GameData data = GameData.getInstance();
+            CurrencyGroup currency = data.getCurrencyGroup();
+            ArtifactGroup artifacts = data.getArtifactGroup();
+            currency.addRune(artifacts.getNextArtifactCost());
+            currency.addGem(BigNumberAlpha.Create(artifacts.getSlotGemCost()));
+            MenuScene.instance.showArtifactScene();
+            step();
+            ArtifactCard[] slots = artifactSlots();
+
+            slots[0].getBuyButton().onClick.Invoke();
+            PurchaseArtifactPopup reveal = MenuScene.instance.purchaseArtifactPopup;
+            Assert.True(stepUntil(() => button(reveal, "mBtnSubmit").gameObject.activeSelf, 300));
+            Assert.Equal(1, artifacts.getTotalArtifactUnlocked());
+            Assert.Equal(0f, currency.getCurrentRune());
+            button(reveal, "mBtnSubmit").onClick.Invoke();
+            Assert.True(stepUntil(() => !reveal.gameObject.activeSelf, 300));
+            ArtifactData artifact = artifacts.getArtifactByIndex(0);
+            assertBonusOf(artifact, artifacts.getAlliesArtifactBonus());
+
+            slots[5].getBuyButton().onClick.Invoke();
+            Assert.Equal(6, artifacts.getTotalSlots());
+            Assert.Equal("0", currency.getCurrentGem());
+
+            float power = artifact.getBasePower();
+            currency.addRune(artifact.getUpgradeCost());
+            slots[0].button.onClick.Invoke();
+            MenuScene.instance.artifactScene.artifactView.artifactInfoBoard.buttonRemake.onClick.Invoke();
+            RerollArtifactPopup reroll = MenuScene.instance.rerollArtifactPopup;
+            Assert.True(stepUntil(() => button(reroll, "mBtnSelect2").gameObject.activeSelf, 300));
+            Assert.Equal(0f, currency.getCurrentRune());
+            button(reroll, "mBtnSelect2").onClick.Invoke();
+            Assert.True(artifact.getBasePower() > power);
+            assertBonusOf(artifact, artifacts.getAlliesArtifactBonus());
+        }
+
+        // Job 11: prestige at stage 40 pays its runes and the bonus power-up, clears the gold and
+        // restarts from wave 1.
+        [Fact]
+        public void prestigePaysRunesAndRestartsFromWaveOne()
+        {
+            startPastTutorials();
+            GameData data = GameData.getInstance();
+            CurrencyGroup currency = data.getCurrencyGroup();
+            data.getGamePlayGroup().setCurrentWave(399);
+            currency.addGold(BigNumberAlpha.Create(1000));
+            int runes = (int)LogicGeneral.calcRunePoint(399);
+            PowerUpData bonus = data.getPowerUpGroup().getPowerUpById((int)PowerUpData.PowerUpType.BONUS_RUNE);
+            MenuScene.instance.showArtifactScene();
+            step();
+            ArtifactScene scene = MenuScene.instance.artifactScene;
+            Assert.True(scene.getPrestigeButton().enabled);
+
+            withStageTransition(() =>
+            {
+                scene.getPrestigeButton().onClick.Invoke();
+                scene.getResetButton().onClick.Invoke();
+                Assert.Equal((float)runes, currency.getCurrentRune());
+                Assert.Equal(1, bonus.getQuantityInStock());
+                Assert.Equal("0", currency.getCurrentGold());
+                Assert.Equal(1, data.getGamePlayGroup().getResetTimes());
+            });
+            Assert.True(stepUntil(() => GameManager.instance.isGameState(GameState.PLAYING)));
+            Assert.Equal(1, data.getGamePlayGroup().getCurrentWave());
+        }
+
+        // Job 12: a boss fight takes a ticket, lasts 60 s, climbs the boss's stages and pays the
+        // rewards of the stages cleared; closing the result goes back to normal mode.
+        [Fact]
+        public void bossFightTakesATicketAndPaysTheStagesCleared()
+        {
+            startPastTutorials();
+            GameData data = GameData.getInstance();
+            BossFightInfo boss = data.getBossFightManager().getBossFightInfoByIndex(0);
+            // As a milestone does; and a team levelled up enough to break the first stages.
+            data.getBossFightManager().unlockBoss(boss.getCharacterData().getId());
+            IntArrayString team = data.getGamePlayGroup().getEquippedAllies();
+            for (int i = 0; i < team.getTotalValues(); i++)
+            {
+                data.getAlliesGroup().getUnitById(team.getValueAt(i))?.setLevel(60);
+            }
+            MenuScene.instance.showBossPanel();
+            step();
+            BossInfoShow show = MenuScene.instance.bossPanel.GetComponentsInChildren<BossInfoShow>().Single();
+            Assert.True(stepUntil(() => show.canFight()));
+
+            withStageTransition(() =>
+            {
+                show.getFightButton().onClick.Invoke();
+                Assert.Equal(4, data.getTicketGroup().getTotalTickets());
+                Assert.Equal(GameManager.GAME_MODE_BOSS, GameManager.instance.getCurrentGameMode());
+            });
+            TimeOutScene result = MenuScene.instance.timeOutScene;
+            run(55f);
+            Assert.False(result.gameObject.activeSelf);
+            Assert.True(stepUntil(() => result.gameObject.activeSelf, 300));
+            int stages = boss.getStageIndex();
+            Assert.True(stages > 0);
+            int gems = boss.getAllRewards().Where(r => r.stage <= stages && r.rewardType == RewardType.GEM).Sum(r => r.rewardAmount);
+            Assert.Equal(gems.ToString(), data.getCurrencyGroup().getCurrentGem());
+
+            button(result, "mBtnClose").onClick.Invoke();
+            Assert.True(stepUntil(() => !result.gameObject.activeSelf));
+            Assert.Equal(GameManager.GAME_MODE_NORMAL, GameManager.instance.getCurrentGameMode());
+        }
+
+        static BigNumberAlpha gold()
+        {
+            return BigNumberAlpha.Create(GameData.getInstance().getCurrencyGroup().getCurrentGold());
+        }
+
+        // Job 16: gold won in battle, the game closed for an hour: on return the popup offers the
+        // offline gold (its x2 needs an ad, never ready here) and collecting it pays it.
+        [Fact]
+        public void offlineGoldComputedOnReturnAndCollected()
+        {
+            startPastTutorials();
+            GameData data = GameData.getInstance();
+            // The game measures the time away from two saved marks: the device's time since boot
+            // (RNative) at the last gold won in battle, and the wall clock at the last check. The
+            // game closed an hour ago: both marks an hour back.
+            LongData goldMark = data.getGamePlayGroup().getDataById<LongData>(2);
+            Assert.True(stepUntil(() => goldMark.getValue() > 0));
+            goldMark.setValue(goldMark.getValue() - 3600 * 1000L);
+            data.getPlayTrackingGroup().getDataById<StringData>(3).setValue(System.DateTime.UtcNow.AddHours(-1).ToString());
+            EngineLoop.Quit();
+
+            // Opened again: a new engine on the same save.
+            EngineLoop.Reset();
+            reopenStore();
+            Assert.True(startGame());
+            OfflineGoldPopup popup = MenuScene.instance.offlineGoldPopup;
+            Assert.True(popup.gameObject.activeSelf);
+            BigNumberAlpha paid = null;
+            RGame.getInstance().getEventDispatcher().addListener<CollectOfflineGoldEvent>(e => paid = e.offlineGold);
+            BigNumberAlpha before = gold();
+            button(popup, "mBtnX2ByAd").onClick.Invoke();
+            step();
+            Assert.True(popup.gameObject.activeSelf);
+            Assert.Null(paid);
+            button(popup, "mBtnConfirm").onClick.Invoke();
+            Assert.True(paid.CompareTo(0) > 0);
+            Assert.True(stepUntil(() => gold().CompareTo(before + paid) >= 0));
+            Assert.False(popup.gameObject.activeSelf);
+        }
+    }
+}
