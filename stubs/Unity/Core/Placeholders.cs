@@ -32,7 +32,9 @@ namespace UnityEngine
         {
             foreach (FieldInfo lF in Serialization.fields(pTarget.GetType()))
             {
-                if (lF.GetValue(pTarget) == null)
+                // A scene's saved list stands in for the empty one of the field's initializer.
+                object lValue = lF.GetValue(pTarget);
+                if (lValue == null || lValue is IList lList && lList.Count == 0)
                 {
                     lF.SetValue(pTarget, create(lF.FieldType, lF.Name, pHost, pAsset, pNesting));
                 }
