@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,8 +13,25 @@ namespace IdleDefense.Tests
     {
         protected GameTest()
         {
+            resetSession();
+            Application.platform = RuntimePlatform.LinuxPlayer;
             RServer.URL_MAIN = "http://127.0.0.1:9";
             Program.registerScenes();
+        }
+
+        /// <summary>
+        /// The session state as a new process on a fresh device starts it: no server connection or
+        /// time, no sign-in, no notification scheduled, the first start's intro still to play.
+        /// </summary>
+        private static void resetSession()
+        {
+            LocalNotification.ClearNotifications();
+            typeof(IntroManager).GetField("mJustStartedGame", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+            RServer.connected = false;
+            RServer.severTime = null;
+            typeof(RServer).GetField("isProcessing", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            Temp.loggedFirebaseData = Temp.loggedGameService = false;
+            Temp.loggedPlayServiceUserId = Temp.loggedPlayServiceUserName = string.Empty;
         }
 
         /// <summary>

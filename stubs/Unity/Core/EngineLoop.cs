@@ -2,6 +2,7 @@
 // and the tests drive it: EngineLoop.Step / Run advance the clock and run one or more frames.
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -113,6 +114,16 @@ namespace UnityEngine
         /// coroutines, LateUpdate, then the destroys that are due.
         public static void Step(float pDeltaTime)
         {
+            // The frame runs on the main thread's scheduler: a task continuation the game's code
+            // schedules there (a service's answer) runs at the start of the next frame.
+            Task lFrame = new Task(() => stepFrame(pDeltaTime));
+            lFrame.RunSynchronously(MainThreadScheduler.instance);
+            lFrame.GetAwaiter().GetResult();
+        }
+
+        private static void stepFrame(float pDeltaTime)
+        {
+            MainThreadScheduler.instance.runPending();
             SceneManager.processLoads();
             Time.advance(pDeltaTime);
 
@@ -256,6 +267,7 @@ namespace UnityEngine
             sObjects.Clear();
             sBehaviours.Clear();
             sPendingDestroys.Clear();
+            MainThreadScheduler.instance.clear();
             sFixedTime = 0f;
             sQuitRequested = false;
             sQuitDone = false;
@@ -299,6 +311,55 @@ namespace UnityEngine
             time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
             frameCount = 0;
             sTimeScale = 1f;
+        }
+    }
+
+    /// The main thread's task scheduler: tasks queued to it run in the frame loop, in order.
+    internal sealed class MainThreadScheduler : TaskScheduler
+    {
+        internal static readonly MainThreadScheduler instance = new MainThreadScheduler();
+        private readonly Queue<Task> mPending = new Queue<Task>();
+
+        protected override void QueueTask(Task pTask)
+        {
+            lock (mPending)
+            {
+                mPending.Enqueue(pTask);
+            }
+        }
+
+        protected override bool TryExecuteTaskInline(Task pTask, bool pWasQueued)
+        {
+            return !pWasQueued && TryExecuteTask(pTask);
+        }
+
+        protected override IEnumerable<Task> GetScheduledTasks()
+        {
+            lock (mPending)
+            {
+                return mPending.ToArray();
+            }
+        }
+
+        internal void clear()
+        {
+            lock (mPending)
+            {
+                mPending.Clear();
+            }
+        }
+
+        internal void runPending()
+        {
+            for (int lCount = mPending.Count; lCount > 0; lCount--)
+            {
+                Task lTask;
+                lock (mPending)
+                {
+                    lTask = mPending.Dequeue();
+                }
+                TryExecuteTask(lTask);
+            }
         }
     }
 }
