@@ -24,19 +24,6 @@ namespace IdleDefense.Tests
             get { return GameData.getInstance(); }
         }
 
-        /// <summary>
-        /// The player has been through the first tutorials (intro, first skill, first upgrade),
-        /// which would otherwise stop the battle until they are played.
-        /// </summary>
-        private static void startPastTutorials()
-        {
-            Assert.True(startGame());
-            TutGroup lTuts = data.getTutGroup();
-            lTuts.setTutCompleted(TutGroup.TUT_INTRO);
-            lTuts.setTutCompleted(TutGroup.TUT_ACTIVE_SKILL);
-            lTuts.setTutCompleted(TutGroup.TUT_UPGRADE_HERO);
-        }
-
         private static GameCharacterController hero(int pId)
         {
             foreach (GameCharacterController lTroop in GameManager.instance.getAliveTroops())
@@ -130,7 +117,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void killedWavesMoveOnAndPayGold_towerFallsEndTheStage()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             GamePlayGroup lPlay = data.getGamePlayGroup();
             CurrencyGroup lCurrency = data.getCurrencyGroup();
             Assert.Equal(1, lPlay.getCurrentWave());
@@ -159,7 +146,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void lastStageOfAWorldWonOpensTheNextWorld()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             // A player at the last wave of the first world (stage 20).
             data.getGamePlayGroup().setCurrentWave(200);
             data.saveGame();
@@ -186,7 +173,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void heroSkillCastByButtonBuffsAndCoolsDown_autoSkillCastsAlone()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             GameCharacterController lHero = hero(0);
             DurationEffectManager lAlly = hero(1).getDurationEffectManager();
             Assert.True(stepUntil(() => lHero.isInsideGameView() && hero(1).canBeTarget()));
@@ -222,7 +209,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void everyHeroAndEnemySkillCasts()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             data.getTutGroup().setTutCompleted(TutGroup.TUT_EQUIP_HERO);
             data.getAlliesGroup().unlockAll();
             TextWriter lOut = System.Console.Out;

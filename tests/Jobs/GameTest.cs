@@ -1,6 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 namespace IdleDefense.Tests
 {
@@ -53,6 +54,18 @@ namespace IdleDefense.Tests
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// Starts a new game as a player who has been through the first tutorials (intro, skill,
+        /// upgrade), so game time runs: they are recorded before the tutorial manager launches them.
+        /// </summary>
+        protected static void startPastFirstTutorials()
+        {
+            Assert.True(startGame());
+            GameData.getInstance().getTutGroup().setTutCompleted(TutGroup.TUT_INTRO).setTutCompleted(TutGroup.TUT_ACTIVE_SKILL).setTutCompleted(TutGroup.TUT_UPGRADE_HERO);
+            step(5);
+            Assert.False(TutorialManager.getInstance().isProcessing());
         }
 
         /// <summary>

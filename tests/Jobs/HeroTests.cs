@@ -23,18 +23,6 @@ namespace IdleDefense.Tests
             get { return GameData.getInstance().getCurrencyGroup(); }
         }
 
-        /// <summary>
-        /// Starts a new game as a player who has been through the first tutorials (intro, skill,
-        /// upgrade), so game time runs: they are recorded before the tutorial manager launches them.
-        /// </summary>
-        private static void startPastFirstTutorials()
-        {
-            Assert.True(startGame());
-            data.getTutGroup().setTutCompleted(TutGroup.TUT_INTRO).setTutCompleted(TutGroup.TUT_ACTIVE_SKILL).setTutCompleted(TutGroup.TUT_UPGRADE_HERO);
-            step(5);
-            Assert.False(TutorialManager.getInstance().isProcessing());
-        }
-
         private static AlliesSlot heroSlot(int pIndex)
         {
             return GameManager.instance.getGameScene().mUpgradeAlliesButtons[pIndex];

@@ -42,8 +42,7 @@ namespace IdleDefense.Tests
         /// </summary>
         static void startPlaying()
         {
-            Assert.True(startGame());
-            GameData.getInstance().getTutGroup().setTutCompleted(TutGroup.TUT_INTRO).setTutCompleted(TutGroup.TUT_ACTIVE_SKILL).setTutCompleted(TutGroup.TUT_UPGRADE_HERO);
+            startPastFirstTutorials();
             Assert.True(stepUntil(() => !SuperUI.instance.introManager.gameObject.activeSelf && !TutorialManager.getInstance().isProcessing(), 300));
         }
 
