@@ -1,5 +1,6 @@
-// Stand-in for the game's HTTP server: a small server on 127.0.0.1 that answers RServer's
-// autologin, getconfig, getdate and useGiftCode from their input.
+// Stand-in for the game's HTTP server: a small server on 127.0.0.1 that answers RServer's autologin,
+// getdate and useGiftCode from their input (a player id per account, this machine's clock, each gift
+// code once per player), and getconfig with the one config it keeps.
 // Usage: dotnet run --project stubs/GameServer -- [PORT]   (default 8765; stops on Ctrl+C or end of input)
 using System;
 using System.Collections.Generic;
@@ -84,9 +85,11 @@ namespace GameServer
         public static string answer(string pPath, Dictionary<string, string> pForm)
         {
             string value;
-            switch (pPath.TrimEnd('/'))
+            // The request is known by its path's last two parts, whatever the game's prefix.
+            string[] parts = pPath.TrimEnd('/').Split('/');
+            switch (parts.Length < 2 ? string.Empty : "/" + parts[parts.Length - 2] + "/" + parts[parts.Length - 1])
             {
-                case "/semi_heroes/player/autologin":
+                case "/player/autologin":
                     string serviceId = pForm.TryGetValue("playServiceId", out value) ? value : string.Empty;
                     if (serviceId.Length == 0)
                     {
@@ -101,17 +104,17 @@ namespace GameServer
                         { "result", "success" }, { "id_player", sPlayers[serviceId] },
                         { "displayName", pForm.TryGetValue("displayName", out value) ? value : string.Empty },
                     } });
-                case "/semi_heroes/index/getconfig":
+                case "/index/getconfig":
                     return JsonSerializer.Serialize(new Dictionary<string, object>
                     {
                         { "result", "success" }, { "email_to", "support@localhost" }, { "cc_to", string.Empty },
                         { "template_email", string.Empty }, { "template_email_pass", string.Empty },
                         { "google_bannder_id", string.Empty }, { "google_interstitial_id", string.Empty },
-                        { "unity_app_id", string.Empty }, { "unity_video_ad_id", "sh_rewarded_video" },
+                        { "unity_app_id", string.Empty }, { "unity_video_ad_id", "rewarded_video" },
                     });
-                case "/semi_heroes/index/getdate":
+                case "/index/getdate":
                     return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                case "/semi_heroes/player/useGiftCode":
+                case "/player/useGiftCode":
                     string code = (pForm.TryGetValue("giftCode", out value) ? value : string.Empty).ToUpperInvariant();
                     string player = pForm.TryGetValue("playerId", out value) ? value : string.Empty;
                     int[] reward;

@@ -17,23 +17,6 @@ namespace IdleDefense.Tests
             return pHost.GetComponentsInChildren<Button>(true).First(b => b.name == pName);
         }
 
-        /// Starts the game for a player past the tutorials: each is marked done, as such a player's
-        /// save holds, and one already waiting for the player's tap (the intro) gets it.
-        static void startPastTutorials()
-        {
-            Assert.True(startGame());
-            TutGroup tutorials = GameData.getInstance().getTutGroup();
-            for (int i = TutGroup.TUT_ACTIVE_SKILL; i <= TutGroup.TUT_LEVEL_UP_ITEM; i++)
-            {
-                tutorials.setTutCompleted(i);
-            }
-            Assert.True(stepUntil(() =>
-            {
-                Input.tapForTest();
-                return !TutorialManager.getInstance().isProcessing();
-            }));
-        }
-
         /// Does pAction, which starts the stage transition. Its clip is an Animator's, whose events
         /// the stand-in doesn't fire: they are fired here as Unity's Animator would. First the end
         /// of a clip still showing (the opening one, after the first start's intro); then, once the
@@ -58,7 +41,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void powerUpUsedFromStockOrBoughtWithGemsRunsItsTimer()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             GameData data = GameData.getInstance();
             CurrencyGroup currency = data.getCurrencyGroup();
             PowerUpGroup powerUps = data.getPowerUpGroup();
@@ -113,7 +96,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void artifactUnlockedWithRunesSlotBoughtWithGemsAndRerolled()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             GameData data = GameData.getInstance();
             CurrencyGroup currency = data.getCurrencyGroup();
             ArtifactGroup artifacts = data.getArtifactGroup();
@@ -154,7 +137,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void prestigePaysRunesAndRestartsFromWaveOne()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             GameData data = GameData.getInstance();
             CurrencyGroup currency = data.getCurrencyGroup();
             data.getGamePlayGroup().setCurrentWave(399);
@@ -184,7 +167,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void bossFightTakesATicketAndPaysTheStagesCleared()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             GameData data = GameData.getInstance();
             BossFightInfo boss = data.getBossFightManager().getBossFightInfoByIndex(0);
             // As a milestone does; and a team levelled up enough to break the first stages.
@@ -229,16 +212,17 @@ namespace IdleDefense.Tests
         [Fact]
         public void offlineGoldComputedOnReturnAndCollected()
         {
-            startPastTutorials();
+            startPastFirstTutorials();
             GameData data = GameData.getInstance();
             // The game measures the time away from two saved marks: the device's time since boot
             // (RNative) at the last gold won in battle, and the wall clock at the last check. The
-            // game closed an hour ago: both marks an hour back.
+            // game closed for an hour: the wall clock's mark an hour back, the device's clock an
+            // hour on.
             LongData goldMark = data.getGamePlayGroup().getDataById<LongData>(2);
             Assert.True(stepUntil(() => goldMark.getValue() > 0));
-            goldMark.setValue(goldMark.getValue() - 3600 * 1000L);
             data.getPlayTrackingGroup().getDataById<StringData>(3).setValue(System.DateTime.UtcNow.AddHours(-1).ToString());
             EngineLoop.Quit();
+            RNative.passTimeForTest(3600 * 1000L);
 
             // Opened again: a new engine on the same save.
             EngineLoop.Reset();

@@ -25,37 +25,6 @@ namespace IdleDefense.Tests
         private static double crystals => new BigNumberAlpha(currency.getCurrentCrystal()).readableValue;
 
         /// <summary>
-        /// Starts the game and plays past its opening as the player does: skips the intro once it
-        /// offers to, taps through the first tutorial. The other tutorials count as done, so none
-        /// stops game time later.
-        /// </summary>
-        private static void startPlaying()
-        {
-            Assert.True(startGame());
-            TutGroup tuts = data.getTutGroup();
-            for (int id = TutGroup.TUT_ACTIVE_SKILL; id <= TutGroup.TUT_LEVEL_UP_ITEM; id++)
-            {
-                if (id != TutGroup.TUT_INTRO)
-                {
-                    tuts.setTutCompleted(id);
-                }
-            }
-            Assert.True(stepUntil(() =>
-            {
-                IntroCinematic intro = Object.FindObjectOfType<IntroCinematic>();
-                if (intro != null && intro.btnSkip.gameObject.activeInHierarchy)
-                {
-                    intro.btnSkip.onClick.Invoke();
-                }
-                if (TutorialManager.getInstance().isProcessing())
-                {
-                    Input.tapForTest();
-                }
-                return intro == null && tuts.isTutCompleted(TutGroup.TUT_INTRO) && !TutorialManager.getInstance().isProcessing() && Time.timeScale == 1f;
-            }));
-        }
-
-        /// <summary>
         /// A screen's serialized button, found by its field's name (the stand-in names it so).
         /// </summary>
         private static Button button(Component pOwner, string pField)
@@ -76,7 +45,9 @@ namespace IdleDefense.Tests
         [Fact]
         public void chestBoughtWithGemsPaysItsRewards()
         {
-            startPlaying();
+            startPastFirstTutorials();
+            // A player who has had item pieces before: the receive-item tutorial is behind them.
+            data.getTutGroup().setTutCompleted(TutGroup.TUT_RECIEVE_ITEM);
             currency.addGem(BigNumberAlpha.Create(300));
             int gemsBefore = gems;
             int itemsBefore = data.getObjectiveGroup().achievementsData.getDataById<AchievementData>(ID.ID_ACHI_GET_ITEMS).currentCount;
@@ -111,7 +82,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void freeChestOpensWhenItsTimerEndsAndRestartsIt()
         {
-            startPlaying();
+            startPastFirstTutorials();
             BuyChestCard wooden = chestCard(0);
             Text status = wooden.GetComponentsInChildren<Text>(true).First(t => t.name == "mTxtChestStatus");
             ChestDetailPopup detail = MenuScene.instance.chestDetailPopup;
@@ -170,7 +141,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void casinoFreeSpinThenGemSpinPayTheReward()
         {
-            startPlaying();
+            startPastFirstTutorials();
             Assert.Equal(0, data.getFreeSpinCooldown());
             currency.addGem(BigNumberAlpha.Create(120));
             gameUI.btnCasino.onClick.Invoke();
@@ -218,7 +189,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void dailyCheckinPaysTheDaysRewardOnce()
         {
-            startPlaying();
+            startPastFirstTutorials();
             // The daily gift opens at stage 20 (wave 191).
             data.getGamePlayGroup().setCurrentWave(191);
             DailyRewardPanel panel = MenuScene.instance.dailyRewardPanel;
@@ -258,7 +229,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void objectivesFilledByPlayArePaidOnceWhenClaimed()
         {
-            startPlaying();
+            startPastFirstTutorials();
             currency.addGold(BigNumberAlpha.Create(1000000000L));
             AlliesSlot slot = Object.FindObjectsOfType<AlliesSlot>().First(s => s.getCharacterData() != null);
             for (int i = 0; i < 20; i++)
@@ -318,7 +289,7 @@ namespace IdleDefense.Tests
         [Fact]
         public void courierEggAndDropsAreCollected()
         {
-            startPlaying();
+            startPastFirstTutorials();
             run(20f);
             Assert.True(gold > 0);
 

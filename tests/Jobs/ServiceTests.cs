@@ -281,10 +281,13 @@ namespace IdleDefense.Tests
             startPlaying();
             // The device's list (static) as a new start has it, whatever a test before left.
             LocalNotification.ClearNotifications();
+            // The rest of the day, read on the wall clock just before and after the pause.
+            long dayLeftBefore = GameData.getInstance().getPlayTrackingGroup().getRemainSecondsOfDay() * 1000L;
             EngineLoop.Pause(true);
+            long dayLeftAfter = GameData.getInstance().getPlayTrackingGroup().getRemainSecondsOfDay() * 1000L;
             var reminder = Assert.Single(LocalNotification.scheduled);
             Assert.Equal(1, reminder.id);
-            Assert.Equal(GameData.getInstance().getPlayTrackingGroup().getRemainSecondsOfDay() * 1000L, reminder.delayMs);
+            Assert.InRange(reminder.delayMs, dayLeftAfter, dayLeftBefore);
             Assert.Equal(Lang.get(328), reminder.message);
             EngineLoop.Pause(false);
             Assert.Empty(LocalNotification.scheduled);
@@ -342,16 +345,7 @@ namespace IdleDefense.Tests
                 DatabaseReference user = FirebaseDatabase.DefaultInstance.GetReference("data/users/tester");
                 user.Child("compareData").SetValueAsync(JsonUtility.ToJson(new RFirebaseDatabase.BaseCompareData { lastTimeSync = "earlier" }));
                 SceneManager.LoadScene("LoadingScene");
-                // The cloud answers in real time: while the loading screen checks it, frames keep
-                // real pace, or the game's 15 s timeout would run out first.
-                Assert.True(stepUntil(() =>
-                {
-                    if (LoadingScene.instance != null && LoadingScene.instance.mTxtConnect.text == "CHECKING DATA...")
-                    {
-                        Thread.Sleep(30);
-                    }
-                    return Temp.loggedFirebaseData;
-                }));
+                Assert.True(stepUntil(() => Temp.loggedFirebaseData));
                 Assert.True(playOn());
 
                 // A gift code: the server's reward, once.
