@@ -241,10 +241,8 @@ namespace IdleDefense
                             // try to get time compare
                             RFirebaseManager.database.GetComparitionData((sucess) =>
                             {
-                                if (sucess)
-                                {
-                                    Temp.loggedFirebaseData = true;
-                                }
+                                // logged in with or without a summary: a first backup is allowed
+                                Temp.loggedFirebaseData = true;
                             });
 
                             // get latest data
@@ -318,7 +316,7 @@ namespace IdleDefense
                             // try to get time compare
                             RFirebaseManager.database.GetComparitionData((sucess) =>
                             {
-                                Temp.loggedFirebaseData = sucess;
+                                Temp.loggedFirebaseData = true;
                             });
                         }
                     });

@@ -35,7 +35,8 @@ namespace ralderix
         }
 
         /// <summary>
-        /// Null before newInstance and again once the host object is destroyed (application quit).
+        /// Null before newInstance. Kept when the host object is destroyed at quit, so the other
+        /// objects' OnDestroy still reach the dispatcher.
         /// </summary>
         public static RGame getInstance()
         {
@@ -69,14 +70,6 @@ namespace ralderix
             void Update()
             {
                 game.mTimerTaskManager.update();
-            }
-
-            void OnDestroy()
-            {
-                if (mInstance == game)
-                {
-                    mInstance = null;
-                }
             }
         }
     }

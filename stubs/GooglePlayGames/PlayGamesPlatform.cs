@@ -1,7 +1,10 @@
 // Stand-in for Google Play Games (namespaces GooglePlayGames and GooglePlayGames.BasicApi), a sign-in,
 // leaderboard and achievement service, so a plain one: there is no Play account on this machine, so
-// every sign-in answers not signed in, and scores and achievements are refused; the UIs show nothing.
+// every sign-in answers not signed in (on the frame loop's next frame, as the service answers later,
+// not inside the call), and scores and achievements are refused; the UIs show nothing.
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames.BasicApi;
@@ -60,7 +63,7 @@ namespace GooglePlayGames
 
 		public void Authenticate(Action<bool> pCallback, bool pSilent)
 		{
-			pCallback(false);
+			Task.Factory.StartNew(() => pCallback(false), CancellationToken.None, TaskCreationOptions.None, MainThreadScheduler.instance);
 		}
 
 		public bool IsAuthenticated()

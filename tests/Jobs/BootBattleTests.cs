@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using Firebase.Database;
 using ralderix;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,6 +53,8 @@ namespace IdleDefense.Tests
             Application.platform = RuntimePlatform.LinuxPlayer;
             Temp.loggedGameService = Temp.loggedFirebaseData = false;
             Temp.loggedPlayServiceUserId = Temp.loggedPlayServiceUserName = string.Empty;
+            typeof(GPlayManager).GetField("mInstance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            GPlayManager.onLogin = null;
             base.Dispose();
         }
 
@@ -88,27 +89,86 @@ namespace IdleDefense.Tests
             Assert.False(SoundManager.getInstance().isSoundEnable());
         }
 
-        // Job 1: on a new device the editor signs in with its test account and the account's
-        // cloud backup replaces the empty local save.
+        // Job 1 and job 20: signed in with the editor's test account and nothing in the cloud yet,
+        // a new player makes the first backup from the settings; quitting logs no fault; on a new
+        // device the account's backup replaces the empty local save.
         [Fact]
         public void cloudBackupRestoredOnANewDevice()
         {
-            Assert.True(startGame());
-            data.getCurrencyGroup().addGold(new BigNumberAlpha(777));
-            // The account's backup in the cloud, as the game sends it (its stored save and summary).
-            DatabaseReference lUser = FirebaseDatabase.DefaultInstance.GetReference("data").Child("users").Child(RFirebaseDatabase.EncodeString("tester"));
-            lUser.Child("gameData").SetValueAsync(((OneKeyDataSaver)data.getDataSaver()).getFullDataContent());
-            lUser.Child("compareData").SetValueAsync(JsonUtility.ToJson(new RFirebaseDatabase.BaseCompareData { highestStage = 1, currentStage = 1 }));
+            TcpListener lFree = new TcpListener(IPAddress.Loopback, 0);
+            lFree.Start();
+            int lPort = ((IPEndPoint)lFree.LocalEndpoint).Port;
+            lFree.Stop();
+            Dictionary<FieldInfo, object> lSettings = new Dictionary<FieldInfo, object>();
+            foreach (FieldInfo lF in typeof(RServer).GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                lSettings[lF] = lF.GetValue(null);
+            }
+            HttpListener lServer = GameServer.Program.serve(lPort);
+            try
+            {
+                // The backup is stamped with the server's time.
+                RServer.URL_MAIN = "http://127.0.0.1:" + lPort;
+                Application.platform = RuntimePlatform.WindowsEditor;
+                FreeData.testUserId = "tester";
+                Assert.True(startGame());
+                Assert.True(stepUntil(() => Temp.loggedFirebaseData && RServer.getCurrentTime().HasValue));
+                data.getCurrencyGroup().addGold(new BigNumberAlpha(777));
 
-            EngineLoop.Reset();
-            File.Delete(Path.Combine(mDataPath, "PlayerPrefs.json"));
-            reopenStore();
-            Application.platform = RuntimePlatform.WindowsEditor;
-            FreeData.testUserId = "tester";
+                MenuScene.instance.showSettingPanel();
+                step(2);
+                SettingPanel lPanel = MenuScene.instance.settingPanel;
+                System.Func<string, Button> lButton = (string pName) => (Button)typeof(SettingPanel).GetField(pName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lPanel);
+                lButton("mBtnCloudSave").onClick.Invoke();
+                Button lBackUp = lButton("mBtnBackUp");
+                Assert.True(lBackUp.enabled);
+                Assert.False(lButton("mBtnRestore").enabled);
+                lBackUp.onClick.Invoke();
+                Assert.True(stepUntil(() => !lBackUp.enabled));
+                Assert.Equal("tester", FreeData.lastPlayServiceUserId);
+
+                TextWriter lOut = System.Console.Out;
+                StringWriter lLog = new StringWriter();
+                System.Console.SetOut(lLog);
+                try
+                {
+                    EngineLoop.Quit();
+                }
+                finally
+                {
+                    System.Console.SetOut(lOut);
+                }
+                Assert.DoesNotContain("Exception", lLog.ToString());
+
+                EngineLoop.Reset();
+                File.Delete(Path.Combine(mDataPath, "PlayerPrefs.json"));
+                reopenStore();
+                Temp.loggedFirebaseData = false;
+                FreeData.testUserId = "tester";
+                Assert.True(startGame());
+                Assert.Equal("777", data.getCurrencyGroup().getCurrentGold());
+                Assert.Equal("tester", FreeData.lastPlayServiceUserId);
+                Assert.True(Temp.loggedFirebaseData);
+            }
+            finally
+            {
+                lServer.Close();
+                foreach (KeyValuePair<FieldInfo, object> lPair in lSettings)
+                {
+                    lPair.Key.SetValue(null, lPair.Value);
+                }
+            }
+        }
+
+        // Job 1: on a device, the start signs in to Google Play; refused, the game goes on to the
+        // battle without the cloud.
+        [Fact]
+        public void androidStartReachesTheBattleWithSignInRefused()
+        {
+            Application.platform = RuntimePlatform.Android;
             Assert.True(startGame());
-            Assert.Equal("777", data.getCurrencyGroup().getCurrentGold());
-            Assert.Equal("tester", FreeData.lastPlayServiceUserId);
-            Assert.True(Temp.loggedFirebaseData);
+            Assert.False(Temp.loggedGameService);
+            Assert.False(Temp.loggedFirebaseData);
         }
 
         // Job 2: killed waves move the wave on and pay their bounty; hitting the enemy tower
