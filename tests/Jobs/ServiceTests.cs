@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using Firebase.Database;
 using ralderix;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -341,9 +340,6 @@ namespace IdleDefense.Tests
                 RServer.URL_MAIN = "http://127.0.0.1:" + port;
                 Application.platform = RuntimePlatform.WindowsEditor;
                 FreeData.testUserId = "tester";
-                // The account's earlier backup summary in the cloud, from a game just begun.
-                DatabaseReference user = FirebaseDatabase.DefaultInstance.GetReference("data/users/tester");
-                user.Child("compareData").SetValueAsync(JsonUtility.ToJson(new RFirebaseDatabase.BaseCompareData { lastTimeSync = "earlier" }));
                 SceneManager.LoadScene("LoadingScene");
                 Assert.True(stepUntil(() => Temp.loggedFirebaseData));
                 Assert.True(playOn());
@@ -374,7 +370,6 @@ namespace IdleDefense.Tests
                 field<Button>(panel, "mBtnCloudSave").onClick.Invoke();
                 Button backUp = field<Button>(panel, "mBtnBackUp");
                 Assert.True(backUp.enabled);
-                Assert.True(field<Button>(panel, "mBtnRestore").enabled);
                 GameData.getInstance().getCurrencyGroup().addGem(BigNumberAlpha.Create(300));
                 string saved = gems();
                 backUp.onClick.Invoke();
@@ -382,6 +377,10 @@ namespace IdleDefense.Tests
                 Assert.Equal(JsonUtility.FromJson<RFirebaseDatabase.BaseCompareData>(FreeData.lastBackUp).lastTimeSync, field<Text>(panel, "mTxtSyncTime").text);
 
                 GameData.getInstance().getCurrencyGroup().addGem(BigNumberAlpha.Create(500));
+                // Opened again, the cloud panel offers the backup just made.
+                field<Button>(panel, "mBtnBack").onClick.Invoke();
+                field<Button>(panel, "mBtnCloudSave").onClick.Invoke();
+                Assert.True(field<Button>(panel, "mBtnRestore").enabled);
                 field<Button>(panel, "mBtnRestore").onClick.Invoke();
                 QuestionPopup question = field<QuestionPopup>(SuperUI.instance, "mQuestionPopup");
                 Assert.True(stepUntil(() => question.gameObject.activeSelf));
