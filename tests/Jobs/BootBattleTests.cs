@@ -178,6 +178,9 @@ namespace IdleDefense.Tests
         public void killedWavesMoveOnAndPayGold_towerFallsEndTheStage()
         {
             startPastFirstTutorials();
+            // The opening transition after the first start's intro plays and lets go of the input.
+            Assert.True(SuperUI.instance.isLockInput());
+            Assert.True(stepUntil(() => !SuperUI.instance.isLockInput(), 300));
             GamePlayGroup lPlay = data.getGamePlayGroup();
             CurrencyGroup lCurrency = data.getCurrencyGroup();
             Assert.Equal(1, lPlay.getCurrentWave());
@@ -221,11 +224,12 @@ namespace IdleDefense.Tests
             Assert.True(lGm.isGameState(GameState.VICTORY));
             run(3.5f);
             Assert.Equal(200, lPlay.getCurrentWave());
-            // The new-world transition's clip event, fired as Unity's Animator would.
-            SuperUI.instance.stageTransitionFX.fxListener.onNewWorldStart();
-            Assert.True(lGm.isGameState(GameState.PLAYING));
+            // The new-world transition closes the screen, the next world starts behind it, and
+            // the screen opens again.
+            Assert.True(stepUntil(() => lGm.isGameState(GameState.PLAYING), 300));
             Assert.Equal(201, lPlay.getCurrentWave());
             Assert.Equal(21, lPlay.getHighestStage());
+            Assert.True(stepUntil(() => !SuperUI.instance.isLockInput(), 300));
         }
 
         // Job 3: a hero's skill cast with its skill button buffs the allies and goes on cooldown;

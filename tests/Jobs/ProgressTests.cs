@@ -17,25 +17,6 @@ namespace IdleDefense.Tests
             return pHost.GetComponentsInChildren<Button>(true).First(b => b.name == pName);
         }
 
-        /// Does pAction, which starts the stage transition. Its clip is an Animator's, whose events
-        /// the stand-in doesn't fire: they are fired here as Unity's Animator would. First the end
-        /// of a clip still showing (the opening one, after the first start's intro); then, once the
-        /// game has started the new clip, onNewWorldStart (screen closed: the game restarts its
-        /// battle) and onNewWorldAnimEnd.
-        static void withStageTransition(System.Action pAction)
-        {
-            StageTransitionFXController fx = SuperUI.instance.stageTransitionFX;
-            Assert.True(stepUntil(() => !SuperUI.instance.introManager.gameObject.activeSelf));
-            if (fx.gameObject.activeSelf)
-            {
-                fx.fxListener.onNewWorldAnimEnd();
-            }
-            pAction();
-            Assert.True(stepUntil(() => fx.gameObject.activeSelf, 300));
-            fx.fxListener.onNewWorldStart();
-            fx.fxListener.onNewWorldAnimEnd();
-        }
-
         // Job 9: a power-up used from stock, then bought with gems, runs its timer (stacking) and
         // speeds the game up; the gold power-up pays its gold at once.
         [Fact]
@@ -149,17 +130,18 @@ namespace IdleDefense.Tests
             ArtifactScene scene = MenuScene.instance.artifactScene;
             Assert.True(scene.getPrestigeButton().enabled);
 
-            withStageTransition(() =>
-            {
-                scene.getPrestigeButton().onClick.Invoke();
-                scene.getResetButton().onClick.Invoke();
-                Assert.Equal((float)runes, currency.getCurrentRune());
-                Assert.Equal(1, bonus.getQuantityInStock());
-                Assert.Equal("0", currency.getCurrentGold());
-                Assert.Equal(1, data.getGamePlayGroup().getResetTimes());
-            });
+            scene.getPrestigeButton().onClick.Invoke();
+            scene.getResetButton().onClick.Invoke();
+            Assert.Equal((float)runes, currency.getCurrentRune());
+            Assert.Equal(1, bonus.getQuantityInStock());
+            Assert.Equal("0", currency.getCurrentGold());
+            Assert.Equal(1, data.getGamePlayGroup().getResetTimes());
+            // The reset transition closes the screen, the battle starts again behind it, and the
+            // screen opens again.
+            Assert.True(GameManager.instance.isGameState(GameState.RESTARTING_BEGIN));
             Assert.True(stepUntil(() => GameManager.instance.isGameState(GameState.PLAYING)));
             Assert.Equal(1, data.getGamePlayGroup().getCurrentWave());
+            Assert.True(stepUntil(() => !SuperUI.instance.isLockInput()));
         }
 
         // Job 12: a boss fight takes a ticket, lasts 60 s, climbs the boss's stages and pays the
@@ -182,12 +164,11 @@ namespace IdleDefense.Tests
             BossInfoShow show = MenuScene.instance.bossPanel.GetComponentsInChildren<BossInfoShow>().Single();
             Assert.True(stepUntil(() => show.canFight()));
 
-            withStageTransition(() =>
-            {
-                show.getFightButton().onClick.Invoke();
-                Assert.Equal(4, data.getTicketGroup().getTotalTickets());
-                Assert.Equal(GameManager.GAME_MODE_BOSS, GameManager.instance.getCurrentGameMode());
-            });
+            show.getFightButton().onClick.Invoke();
+            Assert.Equal(4, data.getTicketGroup().getTotalTickets());
+            Assert.Equal(GameManager.GAME_MODE_BOSS, GameManager.instance.getCurrentGameMode());
+            // The fight starts behind the reset transition.
+            Assert.True(stepUntil(() => GameManager.instance.isGameState(GameState.PLAYING) && !SuperUI.instance.isLockInput()));
             TimeOutScene result = MenuScene.instance.timeOutScene;
             run(55f);
             Assert.False(result.gameObject.activeSelf);
@@ -200,6 +181,8 @@ namespace IdleDefense.Tests
             button(result, "mBtnClose").onClick.Invoke();
             Assert.True(stepUntil(() => !result.gameObject.activeSelf));
             Assert.Equal(GameManager.GAME_MODE_NORMAL, GameManager.instance.getCurrentGameMode());
+            // The normal battle comes back behind the reset transition.
+            Assert.True(stepUntil(() => GameManager.instance.isGameState(GameState.PLAYING) && !SuperUI.instance.isLockInput()));
         }
 
         static BigNumberAlpha gold()

@@ -111,7 +111,7 @@ namespace UnityEngine
 
         /// One frame of pDeltaTime real seconds: scene loads, Start, FixedUpdate (Time.deltaTime is then
         /// Time.fixedDeltaTime), Update, Invoke,
-        /// coroutines, LateUpdate, then the destroys that are due.
+        /// coroutines, the Animators' clips, LateUpdate, then the destroys that are due.
         public static void Step(float pDeltaTime)
         {
             // The frame runs on the main thread's scheduler: a task continuation the game's code
@@ -180,6 +180,7 @@ namespace UnityEngine
                     }
                 }
             }
+            Animator.updateAll();
             foreach (MonoBehaviour lB in lBehaviours)
             {
                 if (lB.mStarted && lB.isActiveAndEnabled)

@@ -118,12 +118,21 @@ namespace UnityEngine
                 sDepth++;
                 try
                 {
+                    // An Animator's clip events reach the components on its own object: the
+                    // component that receives them sits there, as in a prefab.
+                    Animator lAnimator = Animator.receives(pType) ? pHost.GetComponentInChildren<Animator>(true) : null;
+                    if (lAnimator != null)
+                    {
+                        return lAnimator.gameObject.AddComponent(pType);
+                    }
                     // A UI graphic (a text, an image) sits in a frame of its own, as in a prefab.
                     GameObject lChild = newChild(pName, typeof(UI.Graphic).IsAssignableFrom(pType) ? frame(pName, pHost) : pHost);
                     // A scene's or prefab's renderer is shown (a Spine skeleton sits on one, or is
                     // a UI graphic, and only plays while active); so are the parts of a copy the
                     // game made of a prefab (an egg falls on its physics).
+                    // An Animator, too, only plays while active.
                     if (typeof(Renderer).IsAssignableFrom(pType) || typeof(Spine.Unity.ISkeletonAnimation).IsAssignableFrom(pType)
+                        || pType == typeof(Animator)
                         || pHost.mIsPrefabPlaceholder && !isAsset(pHost))
                     {
                         lChild.SetActive(true);
