@@ -185,12 +185,13 @@ namespace IdleDefense {
         }
 
         public void onBossDisappear(bool pFade = true) {
+            // Normal music is started only if it is not already playing, so returning from a
+            // boss does not restart the track from the beginning. With music off the source keeps
+            // the clip silent, and plays it once music is turned on.
+            if (!mNormalBgMusicCtl.isPlaying()) {
+                mNormalBgMusicCtl.playAudio(getAudioClip(SoundsCollection.KEY.background_music), true);
+            }
             if (isMusicEnable()) {
-                // Normal music is started only if it is not already playing, so returning from a
-                // boss does not restart the track from the beginning.
-                if (!mNormalBgMusicCtl.isPlaying()) {
-                    mNormalBgMusicCtl.playAudio(getAudioClip(SoundsCollection.KEY.background_music), true);
-                }
                 if (pFade) {
                     fadeBgMusic(false);
                 }

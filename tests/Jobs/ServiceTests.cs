@@ -269,6 +269,11 @@ namespace IdleDefense.Tests
             Assert.False(SoundManager.getInstance().isMusicEnable());
             Assert.DoesNotContain(sources("Music"), s => s.isPlaying);
             Assert.True(SoundManager.getInstance().isSoundEnable());
+            // Music turned on in the settings plays at once.
+            MenuScene.instance.showSettingPanel();
+            step(2);
+            press(field<ToggleButton>(MenuScene.instance.settingPanel, "mToggleMusic"));
+            Assert.Contains(sources("Music"), s => s.isPlaying && s.clip != null);
         }
 
         // Job 24: leaving the game schedules the daily reminder unless notifications are off,
