@@ -46,7 +46,7 @@ public static class Program
             createRoots(
                 typeof(PoolsManager), typeof(CameraFollower), typeof(GameManager), typeof(GameUI), typeof(TutorialScene), typeof(WaveStateProgress),
                 typeof(GameScene), typeof(MenuScene), typeof(GiftsManager), typeof(SuperUI),
-                typeof(CanvasFX), typeof(ralderix.FXController), typeof(TransitionController), typeof(CameraRenderer));
+                typeof(CanvasFX), typeof(ralderix.FXController), typeof(TransitionController), typeof(CameraRenderer), typeof(ShowDailyGift));
             // The effects layer sits in the menu's canvas, above the other UI.
             UnityEngine.Object.FindObjectOfType<CanvasFX>().transform.SetParent(MenuScene.instance.transform, false);
         });

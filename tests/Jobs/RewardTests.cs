@@ -195,7 +195,7 @@ namespace IdleDefense.Tests
             DailyRewardPanel panel = MenuScene.instance.dailyRewardPanel;
             Button claim = button(panel, "mBtnClaimAnyWhere");
             // The daily gift button of the menu.
-            MenuScene.instance.showCheckinRewardPanel();
+            button(Object.FindObjectOfType<ShowDailyGift>(), "mBtnShowDailyGifts").onClick.Invoke();
             Assert.True(stepUntil(() => panel.gameObject.activeSelf));
             step(2);
 
