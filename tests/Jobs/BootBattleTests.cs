@@ -112,7 +112,7 @@ namespace IdleDefense.Tests
                 Application.platform = RuntimePlatform.WindowsEditor;
                 FreeData.testUserId = "tester";
                 Assert.True(startGame());
-                Assert.True(stepUntil(() => Temp.loggedFirebaseData && RServer.getCurrentTime().HasValue));
+                Assert.True(stepUntilAnswered(() => Temp.loggedFirebaseData && RServer.getCurrentTime().HasValue));
                 data.getCurrencyGroup().addGold(new BigNumberAlpha(777));
 
                 MenuScene.instance.showSettingPanel();
@@ -339,7 +339,7 @@ namespace IdleDefense.Tests
                 Application.platform = RuntimePlatform.WindowsEditor;
                 FreeData.testUserId = "tester";
                 Assert.True(startGame());
-                Assert.True(stepUntil(() => FreeData.playerId > 0 && RServer.EMAIL_TO == "support@localhost"));
+                Assert.True(stepUntilAnswered(() => FreeData.playerId > 0 && RServer.EMAIL_TO == "support@localhost"));
                 Assert.True(RServer.connected);
                 System.DateTime? lNow = RServer.getCurrentTime();
                 Assert.True(lNow.HasValue && System.Math.Abs((lNow.Value - System.DateTime.Now).TotalMinutes) < 1);
@@ -347,7 +347,7 @@ namespace IdleDefense.Tests
                 lServer.Stop();
                 bool? lResult = null;
                 RServer.loginToRalderixServer((bool pOk) => lResult = pOk);
-                Assert.True(stepUntil(() => lResult.HasValue));
+                Assert.True(stepUntilAnswered(() => lResult.HasValue));
                 Assert.False(lResult.Value);
             }
             finally

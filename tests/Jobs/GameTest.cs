@@ -79,5 +79,19 @@ namespace IdleDefense.Tests
             }
             return pCondition();
         }
+
+        /// <summary>
+        /// Runs frames until pCondition holds, for at most ten seconds of real time (false if it
+        /// never does): for what waits on an HTTP answer, which comes in real time, however fast
+        /// the frames run.
+        /// </summary>
+        protected static bool stepUntilAnswered(System.Func<bool> pCondition)
+        {
+            return System.Threading.SpinWait.SpinUntil(() =>
+            {
+                step();
+                return pCondition();
+            }, 10000);
+        }
     }
 }

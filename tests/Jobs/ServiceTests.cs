@@ -220,7 +220,7 @@ namespace IdleDefense.Tests
             field<InputField>(panel, "mFieldCode").text = "WELCOME";
             field<Button>(panel, "mBtnConfimCode").onClick.Invoke();
             Text message = field<Text>(panel, "mTxtCodeMessage");
-            Assert.True(stepUntil(() => message.text.Length > 0, 300));
+            Assert.True(stepUntilAnswered(() => message.text.Length > 0));
             Assert.Equal("Could not connect to server!", message.text);
             Assert.Equal(gemsBefore, gems());
 
@@ -348,6 +348,8 @@ namespace IdleDefense.Tests
                 SceneManager.LoadScene("LoadingScene");
                 Assert.True(stepUntil(() => Temp.loggedFirebaseData));
                 Assert.True(playOn());
+                // Logged in to the game's server: the gift code goes with the player's id.
+                Assert.True(stepUntilAnswered(() => FreeData.playerId > 0));
 
                 // A gift code: the server's reward, once.
                 MenuScene.instance.showSettingPanel();
@@ -357,7 +359,7 @@ namespace IdleDefense.Tests
                 field<Button>(panel, "mBtnGiftCode").onClick.Invoke();
                 field<InputField>(panel, "mFieldCode").text = "WELCOME";
                 field<Button>(panel, "mBtnConfimCode").onClick.Invoke();
-                Assert.True(stepUntil(() => MenuScene.instance.rewardPopup.gameObject.activeSelf));
+                Assert.True(stepUntilAnswered(() => MenuScene.instance.rewardPopup.gameObject.activeSelf));
                 Assert.False(panel.gameObject.activeSelf);
                 Assert.Equal(gemsBefore + 100, BigNumberAlpha.Create(gems()));
                 MenuScene.instance.showSettingPanel();
@@ -366,7 +368,7 @@ namespace IdleDefense.Tests
                 field<InputField>(panel, "mFieldCode").text = "WELCOME";
                 field<Button>(panel, "mBtnConfimCode").onClick.Invoke();
                 Text message = field<Text>(panel, "mTxtCodeMessage");
-                Assert.True(stepUntil(() => message.text.Length > 0));
+                Assert.True(stepUntilAnswered(() => message.text.Length > 0));
                 Assert.Equal("Code is not available", message.text);
                 Assert.Equal(gemsBefore + 100, BigNumberAlpha.Create(gems()));
 
