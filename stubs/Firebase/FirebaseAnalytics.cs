@@ -1,5 +1,5 @@
 // Stand-in for Firebase Analytics (namespace Firebase.Analytics), an analytics service: each event is
-// recorded in loggedEvents and written to the log; user properties are kept in userProperties.
+// recorded in loggedEvents and written to the log; user properties are not kept.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,7 +25,6 @@ namespace Firebase.Analytics
 		public const string EventLogin = "login";
 
 		public static readonly List<(string name, Parameter[] parameters)> loggedEvents = new List<(string, Parameter[])>();
-		public static readonly Dictionary<string, string> userProperties = new Dictionary<string, string>();
 
 		public static void LogEvent(string pName, params Parameter[] pParameters)
 		{
@@ -43,10 +42,6 @@ namespace Firebase.Analytics
 
 		public static void SetUserProperty(string pName, string pValue)
 		{
-			lock (userProperties)
-			{
-				userProperties[pName] = pValue;
-			}
 		}
 
 		public static void SetAnalyticsCollectionEnabled(bool pEnabled)

@@ -1,15 +1,9 @@
-// Stand-in for the UniClipboard device plugin (the system clipboard): a clipboard held in memory.
+// Stand-in for the UniClipboard device plugin (the system clipboard): the game only reads it, and on this
+// machine it holds nothing for the game, so it reads empty.
 public static class UniClipboard
 {
-	private static string sText = "";
-
-	public static void SetText(string pText)
-	{
-		sText = pText;
-	}
-
 	public static string GetText()
 	{
-		return sText;
+		return string.Empty;
 	}
 }

@@ -132,9 +132,6 @@ namespace UnityEngine.Purchasing
 
 		public ProductCollection products { get; } = new ProductCollection();
 
-		/// The products confirmed by the game after a paid purchase.
-		public readonly List<Product> confirmedProducts = new List<Product>();
-
 		internal StoreController(IStoreListener pListener)
 		{
 			mListener = pListener;
@@ -154,7 +151,6 @@ namespace UnityEngine.Purchasing
 
 		public void ConfirmPendingPurchase(Product pProduct)
 		{
-			confirmedProducts.Add(pProduct);
 		}
 	}
 }

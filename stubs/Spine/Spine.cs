@@ -85,7 +85,6 @@ namespace Spine
 	{
 		private readonly Dictionary<string, Bone> mBones = new Dictionary<string, Bone>();
 		public SkeletonData Data;
-		public string skinName;
 		public Color color = Color.white;
 
 		public Skeleton(SkeletonData pData)
@@ -95,7 +94,6 @@ namespace Spine
 
 		public void SetSkin(string pSkinName)
 		{
-			skinName = pSkinName;
 		}
 
 		public void SetColor(Color pColor)

@@ -83,7 +83,6 @@ namespace UnityEngine
         {
             GameObject lCopy = new GameObject(pSource.name);
             lCopy.mActiveSelf = pSource.mActiveSelf;
-            lCopy.tag = pSource.tag;
             lCopy.mIsPlaceholder = pSource.mIsPlaceholder;
             lCopy.mIsPrefabPlaceholder = pSource.mIsPrefabPlaceholder;
             lCopy.mBlank = pSource.mBlank;

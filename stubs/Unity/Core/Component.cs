@@ -25,17 +25,6 @@ namespace UnityEngine
             get { return mGameObject?.transform; }
         }
 
-        public string tag
-        {
-            get { return mGameObject.tag; }
-            set { mGameObject.tag = value; }
-        }
-
-        public bool CompareTag(string pTag)
-        {
-            return mGameObject.CompareTag(pTag);
-        }
-
         public T GetComponent<T>()
         {
             return mGameObject.GetComponent<T>();
@@ -100,7 +89,6 @@ namespace UnityEngine
         {
             public string method;
             public float time;
-            public float repeatRate;
         }
 
         public Coroutine StartCoroutine(IEnumerator pRoutine)
@@ -145,12 +133,7 @@ namespace UnityEngine
 
         public void Invoke(string pMethodName, float pTime)
         {
-            mInvokes.Add(new InvokeEntry { method = pMethodName, time = Time.time + pTime, repeatRate = -1f });
-        }
-
-        public void InvokeRepeating(string pMethodName, float pTime, float pRepeatRate)
-        {
-            mInvokes.Add(new InvokeEntry { method = pMethodName, time = Time.time + pTime, repeatRate = pRepeatRate });
+            mInvokes.Add(new InvokeEntry { method = pMethodName, time = Time.time + pTime });
         }
 
         public void CancelInvoke()
@@ -163,11 +146,6 @@ namespace UnityEngine
             mInvokes.RemoveAll(e => e.method == pMethodName);
         }
 
-        public bool IsInvoking(string pMethodName)
-        {
-            return mInvokes.Exists(e => e.method == pMethodName);
-        }
-
         /// Runs the Invoke calls that are due; called by the frame loop.
         internal void runInvokes()
         {
@@ -177,14 +155,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (lEntry.repeatRate > 0f)
-                {
-                    lEntry.time += lEntry.repeatRate;
-                }
-                else
-                {
-                    mInvokes.Remove(lEntry);
-                }
+                mInvokes.Remove(lEntry);
                 Lifecycle.send(this, lEntry.method);
             }
         }

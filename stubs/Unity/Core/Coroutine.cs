@@ -39,29 +39,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float mSeconds;
-        private float mUntil = -1f;
-
-        public WaitForSecondsRealtime(float pSeconds)
-        {
-            mSeconds = pSeconds;
-        }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (mUntil < 0f)
-                {
-                    mUntil = Time.realtimeSinceStartup + mSeconds;
-                }
-                return Time.realtimeSinceStartup < mUntil;
-            }
-        }
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         private readonly Func<bool> mPredicate;
@@ -74,21 +51,6 @@ namespace UnityEngine
         public override bool keepWaiting
         {
             get { return !mPredicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> mPredicate;
-
-        public WaitWhile(Func<bool> pPredicate)
-        {
-            mPredicate = pPredicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return mPredicate(); }
         }
     }
 

@@ -92,11 +92,6 @@ namespace UnityEngine
             sPendingDestroys.Add(new KeyValuePair<Object, float>(pObj, Time.time + pDelay));
         }
 
-        internal static void destroyNow(Object pObj)
-        {
-            Lifecycle.destroy(pObj);
-        }
-
         /// Destroys every scene object except those kept by DontDestroyOnLoad (a scene change).
         internal static void destroySceneObjects()
         {

@@ -18,8 +18,6 @@ namespace UnityEngine
         internal bool mBlank;
         private readonly RectTransform mTransform;
 
-        public string tag = "Untagged";
-
         public GameObject() : this("New Game Object")
         {
         }
@@ -77,11 +75,6 @@ namespace UnityEngine
             {
                 Lifecycle.hierarchyActivityChanged(this, lIsActive);
             }
-        }
-
-        public bool CompareTag(string pTag)
-        {
-            return tag == pTag;
         }
 
         // --- components ---

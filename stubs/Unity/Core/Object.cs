@@ -115,15 +115,6 @@ namespace UnityEngine
             EngineLoop.scheduleDestroy(pObj, pDelay);
         }
 
-        public static void DestroyImmediate(Object pObj, bool pAllowDestroyingAssets = false)
-        {
-            if (isNull(pObj))
-            {
-                return;
-            }
-            EngineLoop.destroyNow(pObj);
-        }
-
         public static void DontDestroyOnLoad(Object pTarget)
         {
             GameObject lGo = pTarget as GameObject ?? (pTarget as Component)?.gameObject;

@@ -8,8 +8,8 @@ namespace UnityEngine
 
 		public float aspect => (float)Screen.width / Screen.height;
 
-		// The enabled camera tagged "MainCamera". With no scene to tag one: the first enabled camera, else the
-		// first camera at all (a scene's camera may be an inactive placeholder here).
+		// The camera tagged "MainCamera" in a scene. With no scene to tag one: the first enabled camera, else
+		// the first camera at all (a scene's camera may be an inactive placeholder here).
 		public static Camera main
 		{
 			get
@@ -18,7 +18,6 @@ namespace UnityEngine
 				foreach (Object lObj in EngineLoop.findObjects(typeof(Camera), true, false))
 				{
 					Camera lCamera = (Camera)lObj;
-					if (lCamera.isActiveAndEnabled && lCamera.CompareTag("MainCamera")) return lCamera;
 					if (lFirst == null || !lFirst.isActiveAndEnabled && lCamera.isActiveAndEnabled) lFirst = lCamera;
 				}
 				return lFirst;
