@@ -302,13 +302,9 @@ namespace IdleDefense
                 pBonus.setCurrentAlloc(mAlliesArtifactBonus.getAttribute(pBonus.getId()));
             }
 
-            // The pick-up gold buff is set only when the bonus on a base of 100 exceeds 100, so a
-            // lower value leaves the previous buff in place.
+            // The pick-up gold buff is the bonus on a base of 100.
             int bonus = (int)LogicGeneral.calcBonusValue(100, this.mAlliesArtifactBonus, BuffData.ZERO, 24);
-            if (bonus > 100)
-            {
-                GameProperties.getInstance().setPickUpGoldBuff(bonus);
-            }
+            GameProperties.getInstance().setPickUpGoldBuff(bonus);
         }
 
         /// <summary>

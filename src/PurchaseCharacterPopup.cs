@@ -272,6 +272,7 @@ namespace IdleDefense
                 updateRankInfo(lNextTarget, lNextTarget, lCurrentRank);
                 lCurrentRank++;
                 lCurrentRank += lOffsetRank;
+                lOffsetRank = 0;
                 yield return StartCoroutine(iEPlayRankUpFX(lCurrentRank));
                 updateRankInfo(lNextTarget, lNextTarget, lCurrentRank);
                 mTxtBarValue.text = formatRank(lCurrentRank);

@@ -304,9 +304,20 @@ namespace IdleDefense.Tests
                         int lId = lButton.getCharacterData().getId();
                         // Ready: in the field, not stunned, skill cooled down.
                         Assert.True(stepUntil(() => hero(lId) != null && hero(lId).isInsideGameView() && hero(lId).getCharacterState().notState(CharacterState.STUN) && hero(lId).getSkillController().getActiveSkill().canDoSkill(), 900), "hero " + lId);
+                        // Hero 4's heal bullet goes to the most hurt ally: the healer itself at 40% HP
+                        // (it stands still, where the others may walk away from the shot), the others whole.
+                        HealthController lHurt = hero(lId).getHealthController();
+                        if (lId == 4)
+                        {
+                            foreach (GameCharacterController lAlly in GameManager.instance.getAliveTroops())
+                            {
+                                lAlly.getHealthController().setHp(lAlly.getHealthController().getMaxHp() * (lAlly.getHealthController() == lHurt ? 0.4f : 1f));
+                            }
+                        }
                         lButton.onSkillPointerDown();
                         lButton.onSkillPointerUp();
                         Assert.False(hero(lId).getSkillController().getActiveSkill().canDoSkill(), "hero " + lId);
+                        Assert.True(lId != 4 || stepUntil(() => lHurt.getHp().CompareTo(lHurt.getMaxHp() * 0.4f) > 0, 75), "heal");
                     }
                     run(3f);
                 }

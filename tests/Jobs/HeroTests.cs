@@ -242,6 +242,19 @@ namespace IdleDefense.Tests
             Assert.True(lHero.isUnlocked());
             Assert.Equal(10, lOffers.getToDayBuyCount(0));
             Assert.True(int.Parse(lPrice.text) > lCost);
+
+            // A locked hero given cards for two ranks: the popup's rank label follows its ranks up
+            // to its rank 3 and never runs ahead.
+            CharacterData lLocked = null;
+            for (int i = 0; lLocked == null || lLocked.getCurrentRank() != 0 || lLocked.isUnlocked(); i++)
+            {
+                lLocked = data.getAlliesGroup().getUnitById(i);
+            }
+            Text lRank = serialized<Text>(lPopup, "mTxtBarValue");
+            LogicGeneral.collectRewards(RewardUtils.C_BONUS_HERO_NOMAL_RE, 12, lLocked.getId(), false);
+            Assert.Equal(3, lLocked.getCurrentRank());
+            Assert.False(stepUntil(() => int.Parse(lRank.text) > 3, 200));
+            Assert.Equal("3", lRank.text);
         }
 
         // Job 7: item pieces give a hero its item, equipped with its bonus; in the item board crystals

@@ -101,6 +101,13 @@ namespace IdleDefense.Tests
             Assert.Equal(6, artifacts.getTotalSlots());
             Assert.Equal("0", currency.getCurrentGem());
 
+            // As if the artifact had rolled the gold pick-up bonus: the pick-up buff follows it and
+            // is back at its base once the reroll (a first one: hero ATK and HP) takes it away.
+            artifact.getBaseBuffData().setAttribute(ID.BUFF_GOLD_PICK_UP, 28f);
+            artifacts.updateBonusInfo();
+            Assert.Equal(128, GameProperties.getInstance().getPickUpGoldBuff());
+            MenuScene.instance.artifactScene.artifactView.artifactInfoBoard.setFirstTimeReroll(true);
+
             float power = artifact.getBasePower();
             currency.addRune(artifact.getUpgradeCost());
             slots[0].button.onClick.Invoke();
@@ -111,6 +118,7 @@ namespace IdleDefense.Tests
             button(reroll, "mBtnSelect2").onClick.Invoke();
             Assert.True(artifact.getBasePower() > power);
             assertBonusOf(artifact, artifacts.getAlliesArtifactBonus());
+            Assert.Equal(100, GameProperties.getInstance().getPickUpGoldBuff());
         }
 
         // Job 11: prestige at stage 40 pays its runes and the bonus power-up, clears the gold and

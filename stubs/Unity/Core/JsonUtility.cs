@@ -135,14 +135,15 @@ namespace UnityEngine
                     if (pReader.TokenType == JsonTokenType.StartObject)
                     {
                         // A prefab written {"name": ..., "components": {"Type": {fields}}} carries
-                        // those components with those serialized fields, as the prefab did.
+                        // those components with those serialized fields, as the prefab did (its
+                        // own component of that type, if it has one: a bullet's hit box).
                         using (JsonDocument lDoc = JsonDocument.ParseValue(ref pReader))
                         {
                             T lAsset = (T)Placeholders.asset(pType, lDoc.RootElement.GetProperty("name").GetString());
                             GameObject lGo = lAsset as GameObject ?? (lAsset as Component)?.gameObject;
                             foreach (JsonProperty lC in lDoc.RootElement.GetProperty("components").EnumerateObject())
                             {
-                                FromJsonOverwrite(lC.Value.GetRawText(), lGo.AddComponent(componentType(lC.Name)));
+                                FromJsonOverwrite(lC.Value.GetRawText(), lGo.GetComponent(componentType(lC.Name)));
                             }
                             return lAsset;
                         }
