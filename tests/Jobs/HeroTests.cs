@@ -303,6 +303,30 @@ namespace IdleDefense.Tests
             Assert.Equal(2, lItem.getStar());
         }
 
+        // Job 21: a new game's first item piece launches the receive-item tutorial: it leads to the
+        // heroes panel, the hero who got the item and its slot, and is recorded once done.
+        [Fact]
+        public void firstItemPieceLeadsThroughTheReceiveItemTutorial()
+        {
+            startPastFirstTutorials();
+            CharacterData lHero = heroSlot(0).getCharacterData();
+            ItemAtt lWeapon = data.getItemInfo(lHero, (int)ItemCategory.Slot.WEAPON);
+            LogicGeneral.addItemsToCharacter(new List<Vector2> { new Vector2(lWeapon.id, 4) });
+            Assert.True(stepUntil(() => TutorialManager.getInstance().isProcessing(), 90));
+            Assert.Equal(0f, Time.timeScale);
+            GameManager.instance.getGameScene().gameUI.btnCharactersPanel.onClick.Invoke();
+            Assert.Same(lHero, MenuScene.instance.equipCharacterScene.equipCharacterView.getCurrentCharacterView().getData());
+            // The hero's card, then its item's slot, each tapped after the half second.
+            for (int i = 0; i < 2; i++)
+            {
+                step(20);
+                Input.tapForTest();
+                step();
+            }
+            Assert.True(data.getTutGroup().isTutCompleted(TutGroup.TUT_RECIEVE_ITEM));
+            Assert.Equal(1f, Time.timeScale);
+        }
+
         // Job 21: a new game leads through the intro, the first skill cast and the first upgrade, each
         // raising StartTutorialEvent and recorded in TutGroup when done; a finished step isn't run again.
         [Fact]

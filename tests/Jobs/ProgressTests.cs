@@ -129,13 +129,20 @@ namespace IdleDefense.Tests
             startPastFirstTutorials();
             GameData data = GameData.getInstance();
             CurrencyGroup currency = data.getCurrencyGroup();
+            // Before stage 40 the prestige is not offered.
+            MenuScene.instance.showArtifactScene();
+            step();
+            ArtifactScene scene = MenuScene.instance.artifactScene;
+            Assert.False(scene.getPrestigeButton().enabled);
+            scene.hideScene();
+            step();
+
             data.getGamePlayGroup().setCurrentWave(399);
             currency.addGold(BigNumberAlpha.Create(1000));
             int runes = (int)LogicGeneral.calcRunePoint(399);
             PowerUpData bonus = data.getPowerUpGroup().getPowerUpById((int)PowerUpData.PowerUpType.BONUS_RUNE);
             MenuScene.instance.showArtifactScene();
             step();
-            ArtifactScene scene = MenuScene.instance.artifactScene;
             Assert.True(scene.getPrestigeButton().enabled);
 
             scene.getPrestigeButton().onClick.Invoke();

@@ -50,7 +50,12 @@ namespace UnityEngine
             // carries what the game asks of it, as a stand-in prefab's copy does.
             lRoot.mIsPrefabPlaceholder |= lRoot.mIsPlaceholder;
 
-            bool lActive = lRoot.mActiveSelf;
+            // A stand-in template is kept inactive only so that it does not run where it stands. A
+            // copy of it built into a hidden object (a panel being made) is one of its parts, as
+            // active as its prefab's root is saved (active, unless the layout data says not); a
+            // copy put under a shown object waits for the game to show it.
+            bool lActive = lRoot.mActiveSelf || lSource.mIsPlaceholder && (lSource.mLayout == null || lSource.mLayout.savedActive)
+                && pParent != null && !pParent.gameObject.activeInHierarchy;
             lRoot.mActiveSelf = false;
             Transform lT = lRoot.transform;
             if (pPosition.HasValue)
@@ -86,6 +91,7 @@ namespace UnityEngine
             lCopy.mIsPlaceholder = pSource.mIsPlaceholder;
             lCopy.mIsPrefabPlaceholder = pSource.mIsPrefabPlaceholder;
             lCopy.mBlank = pSource.mBlank;
+            lCopy.mLayout = pSource.mLayout;
             pMap[pSource] = lCopy;
             RectTransform lFrom = (RectTransform)pSource.transform, lTo = (RectTransform)lCopy.transform;
             pMap[lFrom] = lTo;

@@ -16,6 +16,8 @@ namespace UnityEngine
         internal bool mIsPrefabPlaceholder;
         // A placeholder whose activity the game has not set yet.
         internal bool mBlank;
+        // The layout of the prefab that a placeholder template stands for, if the data gives one.
+        internal Placeholders.LayoutEntry mLayout;
         private readonly RectTransform mTransform;
 
         public GameObject() : this("New Game Object")

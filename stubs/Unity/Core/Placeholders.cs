@@ -14,6 +14,7 @@ namespace UnityEngine
     internal static class Placeholders
     {
         private const int MAX_DEPTH = 3;
+        private const string LAYOUT_PATH = "Collections/PrefabLayout";
 
         [ThreadStatic]
         private static int sDepth;
@@ -32,16 +33,21 @@ namespace UnityEngine
         {
             foreach (FieldInfo lF in Serialization.fields(pTarget.GetType()))
             {
+                // A field that its prefab leaves empty stays empty.
+                if (pHost.mLayout != null && Array.IndexOf(pHost.mLayout.emptyFields, lF.Name) >= 0)
+                {
+                    continue;
+                }
                 // A scene's saved list stands in for the empty one of the field's initializer.
                 object lValue = lF.GetValue(pTarget);
                 if (lValue == null || lValue is IList lList && lList.Count == 0)
                 {
-                    lF.SetValue(pTarget, create(lF.FieldType, lF.Name, pHost, pAsset, pNesting));
+                    lF.SetValue(pTarget, create(lF.FieldType, lF.Name, pHost, pAsset, pNesting, layout(lF)));
                 }
             }
         }
 
-        private static object create(Type pType, string pName, GameObject pHost, bool pAsset, int pNesting)
+        private static object create(Type pType, string pName, GameObject pHost, bool pAsset, int pNesting, LayoutEntry pLayout = null)
         {
             if (pType == typeof(string))
             {
@@ -127,6 +133,7 @@ namespace UnityEngine
                     }
                     // A UI graphic (a text, an image) sits in a frame of its own, as in a prefab.
                     GameObject lChild = newChild(pName, typeof(UI.Graphic).IsAssignableFrom(pType) ? frame(pName, pHost) : pHost);
+                    lChild.mLayout = pLayout;
                     // A scene's or prefab's renderer is shown (a Spine skeleton sits on one, or is
                     // a UI graphic, and only plays while active); so are the parts of a copy the
                     // game made of a prefab (an egg falls on its physics).
@@ -146,6 +153,28 @@ namespace UnityEngine
             }
             // A scene's reference to an asset that Resources has loaded is that asset.
             return Resources.loaded(pType) ?? asset(pType, pName);
+        }
+
+        // Layout facts of the scenes' prefabs that a blank cannot guess, read from
+        // Resources/Collections/PrefabLayout.json: for the prefab that a field ("Type.field") refers
+        // to, whether its root is saved active, and which of its own fields it leaves empty.
+        private class Layout : ScriptableObject
+        {
+            public LayoutEntry[] prefabs = new LayoutEntry[0];
+        }
+
+        [Serializable]
+        internal class LayoutEntry
+        {
+            public string field = "";
+            public bool savedActive = true;
+            public string[] emptyFields = new string[0];
+        }
+
+        private static LayoutEntry layout(FieldInfo pField)
+        {
+            Layout lLayout = Resources.Load<Layout>(LAYOUT_PATH);
+            return lLayout == null ? null : Array.Find(lLayout.prefabs, e => e.field == pField.DeclaringType.Name + "." + pField.Name);
         }
 
         private static GameObject frame(string pName, GameObject pHost)
