@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Nodes;
@@ -95,22 +92,9 @@ namespace IdleDefense.Tests
         [Fact]
         public void cloudBackupRestoredOnANewDevice()
         {
-            TcpListener lFree = new TcpListener(IPAddress.Loopback, 0);
-            lFree.Start();
-            int lPort = ((IPEndPoint)lFree.LocalEndpoint).Port;
-            lFree.Stop();
-            Dictionary<FieldInfo, object> lSettings = new Dictionary<FieldInfo, object>();
-            foreach (FieldInfo lF in typeof(RServer).GetFields(BindingFlags.Public | BindingFlags.Static))
-            {
-                lSettings[lF] = lF.GetValue(null);
-            }
-            HttpListener lServer = GameServer.Program.serve(lPort);
-            try
+            withServer(pServer =>
             {
                 // The backup is stamped with the server's time.
-                RServer.URL_MAIN = "http://127.0.0.1:" + lPort;
-                Application.platform = RuntimePlatform.WindowsEditor;
-                FreeData.testUserId = "tester";
                 Assert.True(startGame());
                 Assert.True(stepUntilAnswered(() => Temp.loggedFirebaseData && RServer.getCurrentTime().HasValue));
                 data.getCurrencyGroup().addGold(new BigNumberAlpha(777));
@@ -149,15 +133,7 @@ namespace IdleDefense.Tests
                 Assert.Equal("777", data.getCurrencyGroup().getCurrentGold());
                 Assert.Equal("tester", FreeData.lastPlayServiceUserId);
                 Assert.True(Temp.loggedFirebaseData);
-            }
-            finally
-            {
-                lServer.Close();
-                foreach (KeyValuePair<FieldInfo, object> lPair in lSettings)
-                {
-                    lPair.Key.SetValue(null, lPair.Value);
-                }
-            }
+            });
         }
 
         // Job 1: on a device, the start signs in to Google Play; refused, the game goes on to the
@@ -334,41 +310,20 @@ namespace IdleDefense.Tests
         [Fact]
         public void serverGivesDateConfigAndPlayerId_downServerFailsLogin()
         {
-            TcpListener lFree = new TcpListener(IPAddress.Loopback, 0);
-            lFree.Start();
-            int lPort = ((IPEndPoint)lFree.LocalEndpoint).Port;
-            lFree.Stop();
-            Dictionary<FieldInfo, object> lSettings = new Dictionary<FieldInfo, object>();
-            foreach (FieldInfo lF in typeof(RServer).GetFields(BindingFlags.Public | BindingFlags.Static))
+            withServer(pServer =>
             {
-                lSettings[lF] = lF.GetValue(null);
-            }
-            HttpListener lServer = GameServer.Program.serve(lPort);
-            try
-            {
-                RServer.URL_MAIN = "http://127.0.0.1:" + lPort;
-                Application.platform = RuntimePlatform.WindowsEditor;
-                FreeData.testUserId = "tester";
                 Assert.True(startGame());
                 Assert.True(stepUntilAnswered(() => FreeData.playerId > 0 && RServer.EMAIL_TO == "support@localhost"));
                 Assert.True(RServer.connected);
                 System.DateTime? lNow = RServer.getCurrentTime();
                 Assert.True(lNow.HasValue && System.Math.Abs((lNow.Value - System.DateTime.Now).TotalMinutes) < 1);
 
-                lServer.Stop();
+                pServer.Stop();
                 bool? lResult = null;
                 RServer.loginToRalderixServer((bool pOk) => lResult = pOk);
                 Assert.True(stepUntilAnswered(() => lResult.HasValue));
                 Assert.False(lResult.Value);
-            }
-            finally
-            {
-                lServer.Close();
-                foreach (KeyValuePair<FieldInfo, object> lPair in lSettings)
-                {
-                    lPair.Key.SetValue(null, lPair.Value);
-                }
-            }
+            });
         }
 
         // Job 25: every row of the language file reaches Lang, every id the code asks for is in

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -78,6 +80,36 @@ namespace IdleDefense.Tests
                 step();
             }
             return pCondition();
+        }
+
+        /// <summary>
+        /// Runs pTest with the server stand-in serving on a free port of this machine and the game
+        /// pointed at it, signed in as the editor's test account; the server settings come back after.
+        /// </summary>
+        protected static void withServer(System.Action<HttpListener> pTest)
+        {
+            TcpListener lFree = new TcpListener(IPAddress.Loopback, 0);
+            lFree.Start();
+            int lPort = ((IPEndPoint)lFree.LocalEndpoint).Port;
+            lFree.Stop();
+            FieldInfo[] lFields = typeof(RServer).GetFields(BindingFlags.Public | BindingFlags.Static);
+            object[] lSettings = System.Array.ConvertAll(lFields, pField => pField.GetValue(null));
+            HttpListener lServer = GameServer.Program.serve(lPort);
+            try
+            {
+                RServer.URL_MAIN = "http://127.0.0.1:" + lPort;
+                Application.platform = RuntimePlatform.WindowsEditor;
+                FreeData.testUserId = "tester";
+                pTest(lServer);
+            }
+            finally
+            {
+                lServer.Close();
+                for (int i = 0; i < lFields.Length; i++)
+                {
+                    lFields[i].SetValue(null, lSettings[i]);
+                }
+            }
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using ralderix;
@@ -334,17 +332,8 @@ namespace IdleDefense.Tests
         [Fact]
         public void giftCodeAndCloudBackupWithServerUp()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            Dictionary<FieldInfo, object> settings = typeof(RServer).GetFields(BindingFlags.Public | BindingFlags.Static).ToDictionary(f => f, f => f.GetValue(null));
-            HttpListener server = GameServer.Program.serve(port);
-            try
+            withServer(pServer =>
             {
-                RServer.URL_MAIN = "http://127.0.0.1:" + port;
-                Application.platform = RuntimePlatform.WindowsEditor;
-                FreeData.testUserId = "tester";
                 SceneManager.LoadScene("LoadingScene");
                 Assert.True(stepUntil(() => Temp.loggedFirebaseData));
                 Assert.True(playOn());
@@ -400,15 +389,7 @@ namespace IdleDefense.Tests
                 Assert.True(SpinWait.SpinUntil(() => pendingLoads.Count > 0, 10000));
                 Assert.True(playOn());
                 Assert.Equal(saved, gems());
-            }
-            finally
-            {
-                server.Close();
-                foreach (KeyValuePair<FieldInfo, object> setting in settings)
-                {
-                    setting.Key.SetValue(null, setting.Value);
-                }
-            }
+            });
         }
     }
 }
