@@ -42,12 +42,12 @@ namespace UnityEngine
                 object lValue = lF.GetValue(pTarget);
                 if (lValue == null || lValue is IList lList && lList.Count == 0)
                 {
-                    lF.SetValue(pTarget, create(lF.FieldType, lF.Name, pHost, pAsset, pNesting, layout(lF)));
+                    lF.SetValue(pTarget, create(lF.FieldType, lF.Name, pHost, pAsset, pNesting, lF));
                 }
             }
         }
 
-        private static object create(Type pType, string pName, GameObject pHost, bool pAsset, int pNesting, LayoutEntry pLayout = null)
+        private static object create(Type pType, string pName, GameObject pHost, bool pAsset, int pNesting, FieldInfo pField = null)
         {
             if (pType == typeof(string))
             {
@@ -133,7 +133,7 @@ namespace UnityEngine
                     }
                     // A UI graphic (a text, an image) sits in a frame of its own, as in a prefab.
                     GameObject lChild = newChild(pName, typeof(UI.Graphic).IsAssignableFrom(pType) ? frame(pName, pHost) : pHost);
-                    lChild.mLayout = pLayout;
+                    lChild.mLayout = pField == null ? null : layout(pField);
                     // A scene's or prefab's renderer is shown (a Spine skeleton sits on one, or is
                     // a UI graphic, and only plays while active); so are the parts of a copy the
                     // game made of a prefab (an egg falls on its physics).
