@@ -294,7 +294,7 @@ namespace IdleDefense
       int currentCollected = int.Parse(reward.preAmountStr);
       int nextTarget = characterData.getNextTargetOfRank(currentRank);
 
-      // Rank 0 is displayed as rank 1, and each rank-up in the loop then adds this extra step, so
+      // Rank 0 is displayed as rank 1, and the first rank-up in the loop adds this extra step, so
       // a hero at 0 moves to 2.
       int offsetRank = currentRank == 0 ? 1 : 0;
       mTxtBarValue.text = formatRank(currentRank + offsetRank);
@@ -332,6 +332,7 @@ namespace IdleDefense
 
         ++currentRank;
         currentRank += offsetRank;
+        offsetRank = 0;
         mTxtBarValue.text = formatRank(currentRank);
         yield return StartCoroutine(iEPlayRankUpFX(characterData, currentRank));
         rewardQuantity -= nextTarget - currentCollected;

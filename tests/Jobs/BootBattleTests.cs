@@ -181,6 +181,33 @@ namespace IdleDefense.Tests
             Assert.Equal(1, data.getPlayTrackingGroup().lostCount);
         }
 
+        // Job 2: a lineup of heroes that fight with bullets alone (2, 8, 12) lands its shots: the
+        // enemies lose HP, and the last wave of the stage is cleared, the enemy tower hit included.
+        [Fact]
+        public void bulletHeroesAloneWoundTheEnemiesAndClearTheStage()
+        {
+            startPastFirstTutorials();
+            data.getTutGroup().setTutCompleted(TutGroup.TUT_EQUIP_HERO);
+            // The lineup as the lineup screen writes it, and the game opened again on it.
+            IntArrayString lLineup = data.getGamePlayGroup().getEquippedAllies();
+            int[] lHeroes = { 2, 8, 12, -1, -1 };
+            for (int i = 0; i < lHeroes.Length; i++)
+            {
+                if (lHeroes[i] >= 0)
+                {
+                    data.getAlliesGroup().getUnitById(lHeroes[i]).unlock();
+                }
+                lLineup.setValueAt(i, lHeroes[i]);
+            }
+            lLineup.save();
+            data.getGamePlayGroup().setCurrentWave(10);
+            data.saveGame();
+            restart();
+            Assert.Equal(3, GameManager.instance.getAliveTroops().Count);
+            Assert.True(stepUntil(() => GameManager.instance.getAliveEnemies().Exists(e => e.getHealthController().isLostHp()), 900));
+            Assert.True(stepUntil(() => data.getGamePlayGroup().getCurrentWave() > 10, 3000));
+        }
+
         // Job 2: winning the last stage of a world opens the next world at its first wave.
         [Fact]
         public void lastStageOfAWorldWonOpensTheNextWorld()
@@ -278,13 +305,17 @@ namespace IdleDefense.Tests
                     foreach (AlliesSlot lButton in GameManager.instance.getGameScene().mUpgradeAlliesButtons)
                     {
                         int lId = lButton.getCharacterData().getId();
-                        // Ready: in the field, not stunned, skill cooled down.
-                        Assert.True(stepUntil(() => hero(lId) != null && hero(lId).isInsideGameView() && hero(lId).getCharacterState().notState(CharacterState.STUN) && hero(lId).getSkillController().getActiveSkill().canDoSkill(), 900), "hero " + lId);
-                        // Hero 4's heal bullet goes to the most hurt ally: the healer itself at 40% HP
-                        // (it stands still, where the others may walk away from the shot), the others whole.
-                        HealthController lHurt = hero(lId).getHealthController();
-                        if (lId == 4)
+                        // Ready: in the field, not stunned, skill cooled down; for hero 4's heal, hero 0
+                        // within its reach.
+                        Assert.True(stepUntil(() => hero(lId) != null && hero(lId).isInsideGameView() && hero(lId).getCharacterState().notState(CharacterState.STUN) && hero(lId).getSkillController().getActiveSkill().canDoSkill()
+                            && (lId != 4 || hero(0) != null && hero(4).getAttackController().isTargetInAttackRange(hero(4).getAttackController().getAttackData(true), hero(0), true)), 900), "hero " + lId);
+                        // Hero 4's heal bullet goes to the most hurt ally in reach: hero 0 at 40% HP, held
+                        // where the shot is aimed (stunned, and kept alive), the others whole.
+                        HealthController lHurt = lId == 4 ? hero(0).getHealthController() : null;
+                        if (lHurt != null)
                         {
+                            hero(0).onBlocked(3f, false);
+                            hero(0).setInvincible(true);
                             foreach (GameCharacterController lAlly in GameManager.instance.getAliveTroops())
                             {
                                 lAlly.getHealthController().setHp(lAlly.getHealthController().getMaxHp() * (lAlly.getHealthController() == lHurt ? 0.4f : 1f));
@@ -293,7 +324,7 @@ namespace IdleDefense.Tests
                         lButton.onSkillPointerDown();
                         lButton.onSkillPointerUp();
                         Assert.False(hero(lId).getSkillController().getActiveSkill().canDoSkill(), "hero " + lId);
-                        Assert.True(lId != 4 || stepUntil(() => lHurt.getHp().CompareTo(lHurt.getMaxHp() * 0.4f) > 0, 75), "heal");
+                        Assert.True(lHurt == null || stepUntil(() => lHurt.getHp().CompareTo(lHurt.getMaxHp() * 0.4f) > 0, 75), "heal");
                     }
                     run(3f);
                 }

@@ -48,6 +48,26 @@ namespace IdleDefense.Tests
             startPastFirstTutorials();
             // A player who has had item pieces before: the receive-item tutorial is behind them.
             data.getTutGroup().setTutCompleted(TutGroup.TUT_RECIEVE_ITEM);
+            // A chest's cards for two ranks of a locked hero: the popup's rank label follows its
+            // ranks, each shown until the player taps, up to its rank 3, and never runs ahead.
+            data.getTutGroup().setTutCompleted(TutGroup.TUT_EQUIP_HERO);
+            CharacterData locked = Enumerable.Range(0, 15).Select(i => data.getAlliesGroup().getUnitById(i)).First(h => h.getCurrentRank() == 0 && !h.isUnlocked());
+            RewardWillShow cards = LogicGeneral.collectRewards(RewardUtils.C_BONUS_HERO_NOMAL, 12, locked.getId(), true, null);
+            Assert.Equal(3, locked.getCurrentRank());
+            MenuScene.instance.showChestRewardPanel(new System.Collections.Generic.List<RewardWillShow> { cards }, 0, null);
+            Text rank = (Text)typeof(ChestRewardPopup).GetField("mTxtBarValue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MenuScene.instance.chestRewardPopup);
+            Assert.False(stepUntil(() =>
+            {
+                if (Time.frameCount % 15 == 0)
+                {
+                    Input.tapForTest();
+                }
+                return rank.text == "4";
+            }, 400));
+            Assert.Equal("3", rank.text);
+            MenuScene.instance.chestRewardPopup.hidePanel();
+            step(30);
+
             currency.addGem(BigNumberAlpha.Create(300));
             int gemsBefore = gems;
             int itemsBefore = data.getObjectiveGroup().achievementsData.getDataById<AchievementData>(ID.ID_ACHI_GET_ITEMS).currentCount;

@@ -25,14 +25,13 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		private static readonly Touch[] sTouches = new Touch[0];
-
-		public static int touchCount => sTouches.Length;
-		public static Touch GetTouch(int index) => sTouches[index];
+		public static int touchCount => Time.frameCount == sTapFrame ? 1 : 0;
+		public static Touch GetTouch(int index) => new Touch { phase = TouchPhase.Began };
 		public static Vector3 mousePosition => Vector3.zero;
 		private static int sTapFrame = -1;
 
-		/// Test hook (only a test calls it): the left button goes down during the next frame, as a tap.
+		/// Test hook (only a test calls it): a touch begins during the next frame, as a tap, and the
+		/// left button goes down with it, as Unity reports a touch as a mouse click too.
 		public static void tapForTest()
 		{
 			sTapFrame = Time.frameCount + 1;
