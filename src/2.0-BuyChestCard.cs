@@ -294,6 +294,10 @@ namespace IdleDefense
                 // The label stays enabled but is emptied when no chests are held.
                 mTxtQuantity.enabled = true;
                 mTxtQuantity.text = string.Empty;
+                if (!mIsTimeOut)
+                {
+                    mTxtGemCost.text = mGemCost.ToString();
+                }
             }
         }
 
