@@ -31,7 +31,7 @@ namespace IdleDefense
                 var target = pAttackTactics.target;
                 poisonAttack(target, pInfo);
             }
-            if (mPoisonCloudSkill != null && mPoisonCloudSkill.checkChance())
+            if (mPoisonCloudSkill != null && mPoisonAttackSkill != null && mPoisonCloudSkill.checkChance())
             {
                 var target = pAttackTactics.target;
                 var opponent = getCharacter().getOpponentArmy();
