@@ -165,11 +165,11 @@ namespace IdleDefense {
 				// On a tie, or when both sides have enough targets, the side is chosen by
 				// reachFurthest; otherwise the fuller side wins.
 				if ((leftCount >= MAX_TARGET && rightCount >= MAX_TARGET) || leftCount == rightCount) {
-					// mTargetList now points at one of the side lists, and the next Clear at the
-					// top of findTarget still empties whichever list it names.
-					mTargetList = reachFurthest ? mLeftTargetList : mRightTargetList;
+					// mTargetList holds its own copy of the chosen side list, so it never
+					// shares storage with the side lists.
+					mTargetList = new List<GameCharacterController>(reachFurthest ? mLeftTargetList : mRightTargetList);
 				} else {
-					mTargetList = leftCount > rightCount ? mLeftTargetList : mRightTargetList;
+					mTargetList = new List<GameCharacterController>(leftCount > rightCount ? mLeftTargetList : mRightTargetList);
 				}
 
 				if (mTargetList.Count > MAX_TARGET) {
