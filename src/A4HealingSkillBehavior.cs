@@ -132,7 +132,7 @@ namespace IdleDefense {
 			}
 			if (mostNeedHealTarget != null) {
 				final = mostNeedHealTarget;
-			} else if (nearestTarget != null) {
+			} else if (rabbitTarget == null && nearestTarget != null) {
 				final = nearestTarget;
 			}
 			if (!mTargets.Contains(final)) {
