@@ -183,6 +183,7 @@ namespace IdleDefense
 				{
 					//reset count when achieve 100%
 					mCurrentCount.addValue(-getNextTarget());
+					mCurrentCount.save();
 				}
 			}else{
 				if(shouldReset)
@@ -203,6 +204,7 @@ namespace IdleDefense
 			if(currentTaget > max)
 			{
 				mFinished.setValue(true);
+				mFinished.save();
 			}
 			
 			GameData.getInstance().getObjectiveGroup().checkClaimableObjective();
@@ -393,6 +395,7 @@ namespace IdleDefense
 			// Tier goes back to 1 even when pAllCount is false, so the count is kept while targets
 			// restart.
 			mCurrentTarget.setValue(1);
+			mCurrentTarget.save();
 			if(pAllCount)
 			{
 				mCurrentCount.setValue(0);
