@@ -1,6 +1,7 @@
 using UnityEngine;
 using Spine.Unity;
 using Spine;
+using Animation = Spine.Animation;
 using System.Collections.Generic;
 using System;
 
