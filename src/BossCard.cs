@@ -87,9 +87,9 @@ namespace IdleDefense
             if (mBossInfo != null)
             {
                 string time = ralderix.Utils.FormatTimeHHMMss(mBossInfo.getSecondsTilReset(), true);
-                // The label switches between "End in" and "Start in" using mCanFight from the
-                // previous call.
-                textTimer.setText(ralderix.Utils.formatString(mCanFight ? "End in: {0}" : "Start in: {0}", time));
+                // The label switches between "End in" and "Start in" using whether the boss
+                // fight window is currently open.
+                textTimer.setText(ralderix.Utils.formatString(mBossInfo.isCanFight() ? "End in: {0}" : "Start in: {0}", time));
             }
             mCanFight = (mBossInfo != null && mBossInfo.isCanFight() && 
                 GameData.getInstance().getTicketGroup().getTotalTickets() > 0);
