@@ -138,6 +138,8 @@ namespace IdleDefense
 
         private string mLastBossHpBeforeReset;
 
+        private int mLastStageIndexBeforeReset = -1;
+
         public BossFightInfo(int pId, BossFightManager pManager, CharacterData pCharacterData) : base(pId)
         {
             this.mUnlocked = base.addData<BoolData>(BoolData.create(0, pCharacterData.isUnlocked()));
@@ -175,6 +177,7 @@ namespace IdleDefense
             {
                 this.mMaxStagePassed.setValue(this.mStageIndex.getValue());
             }
+            this.mLastStageIndexBeforeReset = this.mStageIndex.getValue();
             this.mStageIndex.setValue(0);
             this.mLastBossHpBeforeReset = this.mRemainBossHp.getValue();
             this.mRemainBossHp.setValue(string.Empty);
@@ -185,6 +188,7 @@ namespace IdleDefense
         public void setRemainBossHp(string pHp)
         {
             this.mLastBossHpBeforeReset = pHp;
+            this.mLastStageIndexBeforeReset = -1;
             this.mRemainBossHp.setValue(pHp);
         }
 
@@ -426,7 +430,7 @@ namespace IdleDefense
                 return bigNumberAlpha.GetKKKString();
             }
             CharacterData charData2 = this.getCharacterData();
-            int stageIndex = this.getStageIndex();
+            int stageIndex = (this.mLastStageIndexBeforeReset < 0) ? this.getStageIndex() : this.mLastStageIndexBeforeReset;
             int maxBossStage2 = charData2.getMaxBossStage();
             BigNumberAlpha bigNumberAlpha2 = charData2.getBossHP(stageIndex) - BigNumberAlpha.Create(lastRemainBossHp);
             for (int j = 0; j < stageIndex; j++)
