@@ -112,7 +112,7 @@ namespace IdleDefense
 
                 // The label reads "End in" while fighting is open and "Start in" otherwise,
                 // counting to the same reset time.
-                mTxtTimer.text = string.Format (mCanFight ? "End in: {0}" : "Start in: {0}", lTime);
+                mTxtTimer.text = string.Format (mBossInfo.isCanFight () ? "End in: {0}" : "Start in: {0}", lTime);
             }
 
             mCanFight = 
