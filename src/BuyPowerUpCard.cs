@@ -51,14 +51,15 @@ namespace IdleDefense
             #region Other
                 /// <summary>
                 /// Must be called before the card is enabled for the subscriptions in OnEnable to
-                /// attach. Each call adds another click listener, so calling it twice on one card
-                /// runs btnBuy_Pressed twice per press.
+                /// attach. Each call replaces the click listener, so calling it twice on one card
+                /// still runs btnBuy_Pressed once per press.
                 /// </summary>
                 public void setData(PowerUpData pPowerUpData, StorePanel pStorePanel, int pIndex)
                 {
                     mPowerUpData = pPowerUpData;
                     mStorePanel = pStorePanel;
                     mIndex = pIndex;
+                    mBtnBuy.onClick.RemoveListener(btnBuy_Pressed);
                     mBtnBuy.onClick.AddListener(btnBuy_Pressed);
 
                     mImgItemIcon.sprite = mPowerUpData.getIcon();
