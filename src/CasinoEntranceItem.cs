@@ -43,6 +43,7 @@ namespace IdleDefense
                 mBtnOpen.SwitchGreenButtonColor_M(true);
                 mTxtMessage.text = string.Empty;
                 mTxtButton.text = "LUCKY SPIN";
+                freeSpinNow = false;
 
                 var _spinInStock = GameData.getInstance().getRewardGroup().getSpinQuantity();
                 if (_spinInStock > 0)
