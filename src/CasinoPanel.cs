@@ -467,7 +467,7 @@ namespace IdleDefense
                 mCustomFX.stop();
                 mCustomFX.enabled = false;
             }
-            mBtnClose.enabled = true;
+            mBtnClose.enabled = !mIsSpinning;
         }
 
         private void btnBack_Pressed()
