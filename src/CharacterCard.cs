@@ -79,19 +79,32 @@ namespace IdleDefense
 		}
 
 		/// <summary>
-		/// Binds a hero to the card and redraws it. Events are subscribed only on the first call,
-		/// so rebinding to another hero keeps listening to the first one.
+		/// Binds a hero to the card and redraws it. Events are subscribed once per hero; rebinding
+		/// to another hero moves the subscriptions to the new one.
 		/// </summary>
 		public CharacterCard setData(CharacterData pData, EquipCharacterView pCharacterView)
 		{
+			if (mInitialized && mCharacterData != pData)
+			{
+				if (mCharacterData != null)
+				{
+					mCharacterData.onInfoChanged -= onInfoChanged;
+					mCharacterData.onEquipped -= onEquipped;
+				}
+
+				mInitialized = false;
+			}
+
 			mCharacterView = pCharacterView;
 			mCharacterData = pData;
 
 			updateInfoCard();
 
-			// pData is dereferenced here, so a null hero throws even though updateInfoCard and the
-			// lines below handle null.
-			name = "Card_" + pData.getName();
+			// The object name is only set when a hero is bound.
+			if (pData != null)
+			{
+				name = "Card_" + pData.getName();
+			}
 
 			if (!mInitialized)
 			{
