@@ -229,6 +229,8 @@ namespace IdleDefense
                 mCurrentRuneEx.setValue(0);
 
                 mCurrentRune.setValue(runeEx);
+                mCurrentRune.save();
+                mCurrentRuneEx.save();
             }
 
             // The working values are rebuilt only after the base load has restored the strings.
