@@ -83,10 +83,13 @@ namespace IdleDefense
             UIHelper.setSprite(this.currencyIcon, pIcon);
             this.currencyIcon.SetNativeSize();
             this.currencyText.color = pTextColor;
-            // The type is set after the visuals, but listeners are only added in OnEnable, so a
-            // hub created while already enabled does not subscribe until it is next enabled.
+            // The type is set after the visuals; a hub created while already enabled swaps its
+            // listener here, since OnEnable will not run again until it is next enabled.
+            bool subscribed = this.isActiveAndEnabled;
+            if (subscribed) this.OnDisable();
             this.mCurrencyType = pCurrencyType;
-            this.refresh();
+            if (subscribed) this.OnEnable();
+            else this.refresh();
         }
 
         private void onGoldChange(GoldChangeEvent pEvent)
