@@ -111,8 +111,8 @@ public class GPlayManager
 
     public void unlockAchievement(string pAchievementId, Action<bool> pCallback)
     {
-        // This reveals the achievement rather than unlocking it.
-        PlayGamesPlatform.Instance.RevealAchievement(pAchievementId, pCallback);
+        // This unlocks the achievement for the player.
+        PlayGamesPlatform.Instance.UnlockAchievement(pAchievementId, pCallback);
     }
 
     public void showLeaderboard(string pLeaderboardId)

@@ -94,7 +94,7 @@ namespace GooglePlayGames
 			pCallback(false);
 		}
 
-		public void RevealAchievement(string pAchievementId, Action<bool> pCallback)
+		public void UnlockAchievement(string pAchievementId, Action<bool> pCallback)
 		{
 			pCallback(false);
 		}
