@@ -383,9 +383,9 @@ namespace IdleDefense
 
         public bool canTransformTo(GameCharacterInfo pCharacterInfo)
         {
-            // This is true whenever the info name differs, whatever the state. With a null
-            // mCharacterInfo and the fighter in CAST, the name access throws.
-            return (getCharacterState().notState(CharacterState.CAST) && mCharacterInfo == null) || mCharacterInfo.name != pCharacterInfo.name;
+            // This is true only outside CAST, and then when no info is set or the info name
+            // differs.
+            return getCharacterState().notState(CharacterState.CAST) && (mCharacterInfo == null || mCharacterInfo.name != pCharacterInfo.name);
         }
 
         public Vector3 getAttackTriggerPoint()
