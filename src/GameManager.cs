@@ -334,6 +334,7 @@ namespace IdleDefense
                 autoIncreaseSpeed = i <= 0;
                 if (!autoIncreaseSpeed)
                 {
+                    autoIncreaseSpeed = true;
                     for (int j = 0; j < i; ++j)
                     {
                         if (!(list[j] is A1Rabbit))
