@@ -153,6 +153,7 @@ namespace IdleDefense
             // report critical.
             if (getHp().CompareTo(pDamage) <= 0)
             {
+                mHp = new BigNumberAlpha();
                 mOutOfHp = true;
                 mBlink = false;
                 mHpPercentage = 0;
