@@ -47,7 +47,7 @@ namespace IdleDefense
 			for(int i = 1; i <= maxRank; i++)
 			{
 				// Rank i covers power up to 50*(4+2^i): rank 1 ends at 300, rank 2 at 400, rank 3
-				// at 600. Power above the rank-25 limit falls through to 1, not 25.
+				// at 600. Power above the rank-25 limit falls through to 25.
 				float limit = 50f * (4 + MathUtils.pow(2f, i));
 				if(power <= limit)
 				{
@@ -55,7 +55,7 @@ namespace IdleDefense
 				}
 			}
 
-			return 1;
+			return maxRank;
 		}
 		#endregion
 
