@@ -234,9 +234,12 @@ namespace IdleDefense
             // weapon, armor, accessory order.
             this.mCurrentSelectSlot = itemSlot.GetChild(this.mSlot.getItemType());
 
-            this.updateSlotIcon(this.characterCard.weaponSlot, this.mSlot.getItemType() == 0);
-            this.updateSlotIcon(this.characterCard.armorSlot, this.mSlot.getItemType() == 1);
-            this.updateSlotIcon(this.characterCard.accessorySlot, this.mSlot.getItemType() == 2);
+            if (characterCard != null)
+            {
+                this.updateSlotIcon(this.characterCard.weaponSlot, this.mSlot.getItemType() == 0);
+                this.updateSlotIcon(this.characterCard.armorSlot, this.mSlot.getItemType() == 1);
+                this.updateSlotIcon(this.characterCard.accessorySlot, this.mSlot.getItemType() == 2);
+            }
 
             //update description & information
             ItemCraftInfo data2 = this.mSlot.getData();
