@@ -206,7 +206,7 @@ namespace IdleDefense
 
                     //random the fill number
                     float d = UnityEngine.Random.Range(0, rateCheck.Count);
-                    int fillNumber = (int)d;
+                    int fillNumber = rateCheck.Count > 0 ? rateCheck[(int)d] : (int)d;
                  
                     rewardType = rewardTypes[fillNumber];
                     amountMin = amountMins[fillNumber];
