@@ -102,6 +102,7 @@ namespace IdleDefense
             mItemDict = new Dictionary<int, int[]>();
 
             listItems.free();
+            mListItemsRect.Clear();
             for (int i = 0; i < mNumItems; i++)
             {
                 var item = listItems.obtain(mContainer);
@@ -130,6 +131,8 @@ namespace IdleDefense
             int x = Mathf.CeilToInt(pNormalPos * (mNum - mNumVisible));
 
             int startIndex = Mathf.Max(0, x - mNumBuffer);
+
+            if (mNumItems == 0) return;
 
             // Row j always shows an index with index % mNumItems == j, so each row is rebound only
             // when its slot really changes.
