@@ -108,7 +108,7 @@ namespace IdleDefense
 
         private void OnDisable()
         {
-            Time.timeScale = 0f;
+            Time.timeScale = 1f;
         }
 
         public void createPools(GameManager pGameMaanger)
