@@ -41,6 +41,8 @@ namespace IdleDefense
 
 			public UnityAction<bool> onFinished;
 
+			public bool lastReadFailed;
+
 			/// <summary>
 			/// A null or empty id sets available to false and leaves every reference null. Callers
 			/// must check available before using the references.
@@ -76,6 +78,7 @@ namespace IdleDefense
 					pData.GetValueAsync().ContinueWith(delegate(Task<DataSnapshot> task)
 					{
 						string obj = string.Empty;
+						lastReadFailed = !task.IsCompleted || task.IsFaulted || task.IsCanceled;
 						if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled && task.Result.Value != null)
 						{
 							obj = task.Result.Value.ToString();
@@ -246,7 +249,7 @@ namespace IdleDefense
 		}
 
 		/// <summary>
-		/// Answers false when there is no user id.
+		/// Answers false when there is no user id, or when the summary could not be read.
 		/// </summary>
 		public void CompareDataToSave(int pHighestStage, float pTotalInvest, int pResetTime, int pCurrentStage, UnityAction<bool> pCanSaveNow)
 		{
@@ -255,9 +258,9 @@ namespace IdleDefense
 				pCanSaveNow(false);
 				return;
 			}
-			GetComparitionData(delegate
+			GetComparitionData(delegate(bool pFound)
 			{
-				pCanSaveNow(CompareDataLcToSv(pHighestStage, pTotalInvest, pResetTime, pCurrentStage));
+				pCanSaveNow((pFound || !mBackupData.lastReadFailed) && CompareDataLcToSv(pHighestStage, pTotalInvest, pResetTime, pCurrentStage));
 			});
 		}
 
@@ -353,7 +356,8 @@ namespace IdleDefense
 
 		/// <summary>
 		/// Downloads the summary only while none is cached, and reuses it after that. With no
-		/// backup, the cache stays null, so uploads are allowed and imports refused.
+		/// backup, the cache stays null, so uploads are allowed and imports refused; a failed read is
+		/// marked in lastReadFailed.
 		/// </summary>
 		public void GetComparitionData(UnityAction<bool> pOnFinish)
 		{
