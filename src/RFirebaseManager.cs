@@ -126,7 +126,7 @@ namespace IdleDefense
                     mInitialized = true;
                     if (pOnfinished != null)
                     {
-                        pOnfinished.Invoke(task.IsCompleted);
+                        pOnfinished.Invoke(!task.IsFaulted && !task.IsCanceled);
                     }
                 });
             }
