@@ -187,12 +187,10 @@ namespace IdleDefense
             List<PowerUpData> attackDamagePowerUp = powerUpGroup.getPowerupByType(1);
             List<PowerUpData> offlineGoldPowerUp = powerUpGroup.getPowerupByType(4);
 
-            int totalPowerup = autoDamagePowerup.Count + attackSpeedPowerup.Count + attackDamagePowerUp.Count + offlineGoldPowerUp.Count;
-
-            // Interleaves the four types round by round. With counts 3, 2, 2, 1 the total is 8, so
-            // 8/4 = 2 rounds and the third auto-damage entry is never shown. Uneven counts can
-            // lose items.
-            for (int i = 0; i < totalPowerup / 4f; i++)
+            // Interleaves the four types round by round, running as many rounds as the longest
+            // list so every entry is shown even when the counts differ.
+            int powerupRounds = Mathf.Max(autoDamagePowerup.Count, attackSpeedPowerup.Count, attackDamagePowerUp.Count, offlineGoldPowerUp.Count);
+            for (int i = 0; i < powerupRounds; i++)
             {
 
                 if (i < autoDamagePowerup.Count) assignPowerUp(autoDamagePowerup[i], mPowersupGrid, i);
