@@ -33,10 +33,10 @@ namespace IdleDefense
                 long timeReset = secondCalc.Value;
 
                 int totalTicketNeedToAdd = getTotalTickets() + ticketResult;
-                // Clamp so offline time can never push the count past the cap.
+                // Clamp so offline time can never push the count past the cap; a count already above it is kept.
                 if (totalTicketNeedToAdd > maxTicket)
                 {
-                    totalTicketNeedToAdd = maxTicket;
+                    totalTicketNeedToAdd = getTotalTickets() > maxTicket ? getTotalTickets() : maxTicket;
                 }
                 mTicketQuantity.setValue(totalTicketNeedToAdd);
                 #endregion
