@@ -57,7 +57,7 @@ namespace IdleDefense
 
 		public override void getHit(AttackInfo pInfo, bool pIgnoreEvasion = false) {
 			// Evasion is always ignored; towers are always hit.
-			base.getHit (pInfo, false);
+			base.getHit (pInfo, true);
 			if (mOnHpChanged != null) {
 				// Reports 0 once the tower is dead and the current percentage otherwise; the flag
 				// is always true.
