@@ -21,8 +21,8 @@ namespace IdleDefense
 
         protected override IEnumerator iEProcess()
         {
-            // The coroutine ends the same frame it starts, so the focus callback may run after the
-            // scene is hidden.
+            // The coroutine waits for the troop button to open the characters panel before the scene is
+            // hidden.
             Time.timeScale = 0f;
             //begins
             mTutorialScene.setSceneVisible(true).hideAll();
@@ -36,6 +36,8 @@ namespace IdleDefense
                 mTutorialScene.showArrow(TutorialScene.FocusAlign.TopLeft, Vector2.zero);
                 mTutorialScene.showMessage(Lang.get(204), TutorialScene.FocusAlign.TopLeft);
             });
+
+            while (!mMenuScene.equipCharacterScene.gameObject.activeSelf) yield return null;
 
 			//ends
             Time.timeScale = 1f;
