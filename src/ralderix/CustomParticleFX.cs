@@ -278,7 +278,7 @@ namespace ralderix
 			}
 			getEmits();
 			getEmitsPosition();
-			bool process = true;
+			bool process = mParticles.Length > 0;
 			WaitForSeconds mDelayEach = new WaitForSeconds(pDuration - pDuration / mParticles.Length);
 			for (int i = 0; i < mParticles.Length; i++)
 			{
