@@ -43,6 +43,11 @@ namespace ralderix
                 if (breakCondition != null && breakCondition())
                 {
                     Kill();
+                    if (onBreak != null)
+                    {
+                        onBreak();
+                    }
+                    yield break;
                 }
                 yield return null;
             }
