@@ -61,7 +61,7 @@ namespace ralderix
 				string finalAddress = mAddress;
 				if (mData != null && mData.Length > 0)
 				{
-					finalAddress = mAddress + "?data=" + (mDataEncryption != null ? mDataEncryption.encryptValue(data) : data);
+					finalAddress = mAddress + "?data=" + WWW.EscapeURL(mDataEncryption != null ? mDataEncryption.encryptValue(data) : data);
 				}				
 				WWW www = new WWW(finalAddress);
 				mRGame.startCoroutine(waitForRequest(www));
@@ -73,7 +73,16 @@ namespace ralderix
 		private IEnumerator waitForRequest (WWW www)
 		{
 			yield return www;
-			handleResult(www.error == null ? (mDataEncryption != null ? mDataEncryption.decryptValue(www.text) : www.text) : null);
+			string result = null;
+			try
+			{
+				result = www.error == null ? (mDataEncryption != null ? mDataEncryption.decryptValue(www.text) : www.text) : null;
+			}
+			catch (System.Exception)
+			{
+				result = null;
+			}
+			handleResult(result);
 		}
 
 		private void handleResult(string result)

@@ -64,6 +64,8 @@ namespace UnityEngine
 			}
 		}
 
+		public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
+
 		public bool isDone => mTask.IsCompleted;
 		public override bool keepWaiting => !mTask.IsCompleted;
 
