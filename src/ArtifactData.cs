@@ -95,7 +95,7 @@ namespace IdleDefense
 
         /// <summary>
         /// Stars grow with power doubling from 200: power 200 or less is 1 star, 400 is 2; above
-        /// the 15-star limit it falls back to 1.
+        /// the 15-star limit it stays at 15.
         /// </summary>
         public override int getStars()
         {
@@ -107,7 +107,7 @@ namespace IdleDefense
                     return i;
                 }
             }
-            return 1;
+            return 15;
         }
 
         /// <summary>
