@@ -36,11 +36,12 @@ namespace IdleDefense
 
             #region Other
                 /// <summary>
-                /// Each call adds another click listener, so calling it twice on one card runs
-                /// btnBuy_Pressed twice per press.
+                /// Each call replaces the click listener, so calling it twice on one card still runs
+                /// btnBuy_Pressed once per press.
                 /// </summary>
                 public void setData(int pSiloLevel, float pPrice, string pCurrencySymbol)
                 {
+                    mbtnBuy.onClick.RemoveListener(btnBuy_Pressed);
                     mbtnBuy.onClick.AddListener(btnBuy_Pressed);
                     
                     mSiloLevel = pSiloLevel;
