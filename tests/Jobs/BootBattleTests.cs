@@ -86,6 +86,23 @@ namespace IdleDefense.Tests
             Assert.False(SoundManager.getInstance().isSoundEnable());
         }
 
+        // An older save's runes, kept in the old store, are moved to the new one once: runes spent
+        // after that stay spent when the game is killed and opened again.
+        [Fact]
+        public void oldSavesRunesMovedOnceSoSpentRunesStaySpent()
+        {
+            Assert.True(startGame());
+            LongData runeEx = (LongData)typeof(CurrencyGroup).GetField("mCurrentRuneEx", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data.getCurrencyGroup());
+            runeEx.setValue(100);
+            runeEx.save();
+            restart();
+            Assert.Equal(100f, data.getCurrencyGroup().getCurrentRune());
+
+            Assert.True(data.getCurrencyGroup().payRune(30));
+            restart();
+            Assert.Equal(70f, data.getCurrencyGroup().getCurrentRune());
+        }
+
         // Job 1 and job 20: signed in with the editor's test account and nothing in the cloud yet,
         // a new player makes the first backup from the settings; quitting logs no fault; on a new
         // device the account's backup replaces the empty local save.

@@ -105,6 +105,7 @@ namespace IdleDefense.Tests
             GameCharacterController lHero = lTroops[0];
             CharacterData lData = lHero.getData();
             lHero.lostHp(null, lHero.getHealthController().getMaxHp() * 10);
+            Assert.Equal(0, lHero.getHealthController().getHp().CompareTo(0));
             Assert.True(stepUntil(() => !lTroops.Contains(lHero), 300));
             Assert.Equal(lCount - 1, lTroops.Count);
 

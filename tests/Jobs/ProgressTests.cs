@@ -200,6 +200,23 @@ namespace IdleDefense.Tests
             Assert.True(stepUntil(() => GameManager.instance.isGameState(GameState.PLAYING) && !SuperUI.instance.isLockInput()));
         }
 
+        // Tickets won above the cap of five outlast the refill timer that ends after them.
+        [Fact]
+        public void ticketsAboveTheCapOutlastTheRefillTimer()
+        {
+            startPastFirstTutorials();
+            TicketGroup tickets = GameData.getInstance().getTicketGroup();
+            Assert.True(tickets.useTicket());
+            LogicGeneral.collectRewards(RewardUtils.C_BONUS_ADD_MORE_TICKET, 3, -1, true);
+            Assert.Equal(7, tickets.getTotalTickets());
+
+            TimerTask refill = (TimerTask)typeof(TicketGroup).GetField("mTicketCountdown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tickets);
+            refill.start(0);
+            step();
+            Assert.False(refill.isRunning());
+            Assert.Equal(7, tickets.getTotalTickets());
+        }
+
         static BigNumberAlpha gold()
         {
             return BigNumberAlpha.Create(GameData.getInstance().getCurrencyGroup().getCurrentGold());

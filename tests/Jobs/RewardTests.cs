@@ -187,8 +187,11 @@ namespace IdleDefense.Tests
                     Assert.Equal(gemsBefore - 60, gems);
                 }
                 double before = balance(rolled.rewardType, rolled.rewardId);
-                // The button comes back once the wheel has stopped and paid.
+                // The button comes back once the wheel has stopped and paid; closing stays off
+                // while the wheel turns, also past the last spin's 2.5-second reward display.
                 Assert.False(spin.enabled);
+                run(3f);
+                Assert.False(button(casino, "mBtnClose").enabled);
                 Assert.True(stepUntil(() => spin.enabled));
                 // A gold slice pays the offline gold shown on it, not its table amount.
                 double paid = balance(rolled.rewardType, rolled.rewardId) - before;
@@ -242,6 +245,26 @@ namespace IdleDefense.Tests
             claim.onClick.Invoke();
             Assert.True(gold > goldBefore);
             Assert.True(data.getRewardGroup().getCheckinRewardData(2, 0).claimed);
+        }
+
+        // An achievement's last tier claimed, then the game killed and opened again: it stays
+        // finished, so its reward is not offered again.
+        [Fact]
+        public void achievementsLastTierStaysFinishedAfterTheGameIsKilled()
+        {
+            startPastFirstTutorials();
+            data.getObjectiveGroup().setAchievementCount(ID.ID_ACHI_REACH_CARD_LVL, 1000000);
+            AchievementData commander = data.getObjectiveGroup().achievementsData.getDataById<AchievementData>(ID.ID_ACHI_REACH_CARD_LVL);
+            for (int i = 0; i < 10 && !commander.isFinished(); i++)
+            {
+                commander.claim();
+            }
+            Assert.True(commander.isFinished());
+
+            EngineLoop.Reset();
+            reopenStore();
+            Assert.True(startGame());
+            Assert.True(data.getObjectiveGroup().achievementsData.getDataById<AchievementData>(ID.ID_ACHI_REACH_CARD_LVL).isFinished());
         }
 
         // Job 15: upgrading heroes fills the daily quest and an achievement; each claim pays once,
