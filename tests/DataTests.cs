@@ -9,12 +9,12 @@ using Xunit;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// Issue 5: every shipped table and collection loads on a clean start and reads back through
+    /// Every shipped table and collection loads on a clean start and reads back through
     /// the game's own parsers.
     /// </summary>
     public class DataTests : GameTest
     {
-        // Issue 5: GameInit builds the core from every table without a logged exception, and one
+        // GameInit builds the core from every table without a logged exception, and one
         // value of each table reads back as the file has it.
         [Fact]
         public void everyTableLoadsThroughTheGameParsers()

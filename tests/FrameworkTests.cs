@@ -5,7 +5,7 @@ using Xunit;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// The ralderix rules the game's jobs rest on: the save tree, big numbers, timers, events, pools.
+    /// The ralderix rules the game rests on: the save tree, big numbers, timers, events, pools.
     /// </summary>
     public class FrameworkTests : TestWorld
     {

@@ -13,7 +13,7 @@ using Xunit;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// Jobs 18-20, 23 and 24 (PLAN.md): the shop with real money, rewarded ads, settings, sound,
+    /// The shop with real money, rewarded ads, settings, sound,
     /// intros, notifications and prompts.
     /// </summary>
     public class ServiceTests : GameTest
@@ -81,7 +81,7 @@ namespace IdleDefense.Tests
             return GameData.getInstance().getCurrencyGroup().getCurrentGem();
         }
 
-        // Job 18: the shop lists its packs; billing answers unpaid, so every purchase fails and grants nothing.
+        // The shop lists its packs; billing answers unpaid, so every purchase fails and grants nothing.
         [Fact]
         public void shopPurchaseUnpaidGrantsNothing()
         {
@@ -127,7 +127,7 @@ namespace IdleDefense.Tests
             Assert.Equal(0f, GameData.getInstance().getPlayTrackingGroup().totalMoneyInvest);
         }
 
-        // Job 19: no rewarded ad is ever ready, so the ad offers are switched off and grant nothing.
+        // No rewarded ad is ever ready, so the ad offers are switched off and grant nothing.
         [Fact]
         public void rewardedAdNeverReadyGrantsNothing()
         {
@@ -162,7 +162,7 @@ namespace IdleDefense.Tests
             Assert.True(field<GameObject>(popup, "mSimpleOption").activeSelf);
         }
 
-        // Job 24: the first start plays the opening intro with game time stopped; it ends on its
+        // The first start plays the opening intro with game time stopped; it ends on its
         // animation, is recorded, and a new world plays its own intro once.
         [Fact]
         public void introPlaysOnceThenGameTimeRuns()
@@ -188,7 +188,7 @@ namespace IdleDefense.Tests
             Assert.False(intro.gameObject.activeSelf);
         }
 
-        // Job 20: the settings panel's toggles save the choices, feedback opens a mail to the
+        // The settings panel's toggles save the choices, feedback opens a mail to the
         // support address, a gift code without the server reports it and grants nothing, and the
         // cloud backup is off without a signed-in account.
         [Fact]
@@ -232,7 +232,7 @@ namespace IdleDefense.Tests
             Assert.Equal(string.Empty, FreeData.lastBackUp);
         }
 
-        // Job 23: the battle's music and the effects follow the music and sound settings, also
+        // The battle's music and the effects follow the music and sound settings, also
         // after a restart.
         [Fact]
         public void soundFollowsMusicAndEffectsSettings()
@@ -274,7 +274,7 @@ namespace IdleDefense.Tests
             Assert.Contains(sources("Music"), s => s.isPlaying && s.clip != null);
         }
 
-        // Job 24: leaving the game schedules the daily reminder unless notifications are off,
+        // Leaving the game schedules the daily reminder unless notifications are off,
         // coming back clears it; the review prompt records the player's answer; after a reset the
         // like prompt comes 180 s into the game and pays its gems.
         [Fact]
@@ -327,7 +327,7 @@ namespace IdleDefense.Tests
             Assert.Equal(BigNumberAlpha.Create(gemsBefore) + 100, BigNumberAlpha.Create(gems()));
         }
 
-        // Job 20: signed in (the editor's test account) with the server up, a gift code pays its
+        // Signed in (the editor's test account) with the server up, a gift code pays its
         // reward once, and the settings back the game up to the cloud database and restore it.
         [Fact]
         public void giftCodeAndCloudBackupWithServerUp()

@@ -11,7 +11,7 @@ using Xunit;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// Jobs 1 (boot and save), 2 (battle), 3 (skills), 22 (server), 25 (language).
+    /// Boot and save, battle, skills, server, language.
     /// </summary>
     public class BootBattleTests : GameTest
     {
@@ -55,7 +55,7 @@ namespace IdleDefense.Tests
             base.Dispose();
         }
 
-        // Job 1: boot builds the core from the save; game data is saved as it changes, and the
+        // Boot builds the core from the save; game data is saved as it changes, and the
         // settings kept beside it are saved when the game pauses and when it quits, not before.
         [Fact]
         public void gameSavedOnPauseAndOnQuitLoadsBackOnNextStart()
@@ -103,7 +103,7 @@ namespace IdleDefense.Tests
             Assert.Equal(70f, data.getCurrencyGroup().getCurrentRune());
         }
 
-        // Job 1 and job 20: signed in with the editor's test account and nothing in the cloud yet,
+        // Signed in with the editor's test account and nothing in the cloud yet,
         // a new player makes the first backup from the settings; quitting logs no fault; on a new
         // device the account's backup replaces the empty local save.
         [Fact]
@@ -153,7 +153,7 @@ namespace IdleDefense.Tests
             });
         }
 
-        // Job 1: on a device, the start signs in to Google Play; refused, the game goes on to the
+        // On a device, the start signs in to Google Play; refused, the game goes on to the
         // battle without the cloud.
         [Fact]
         public void androidStartReachesTheBattleWithSignInRefused()
@@ -164,7 +164,7 @@ namespace IdleDefense.Tests
             Assert.False(Temp.loggedFirebaseData);
         }
 
-        // Job 2: killed waves move the wave on and pay their bounty; hitting the enemy tower
+        // Killed waves move the wave on and pay their bounty; hitting the enemy tower
         // brings the boss wave, its fall starts the next stage; a fallen allied tower retreats to
         // the stage's first wave.
         [Fact]
@@ -198,7 +198,7 @@ namespace IdleDefense.Tests
             Assert.Equal(1, data.getPlayTrackingGroup().lostCount);
         }
 
-        // Job 2: a lineup of heroes that fight with bullets alone (2, 8, 12) lands its shots: the
+        // A lineup of heroes that fight with bullets alone (2, 8, 12) lands its shots: the
         // enemies lose HP, and the last wave of the stage is cleared, the enemy tower hit included.
         [Fact]
         public void bulletHeroesAloneWoundTheEnemiesAndClearTheStage()
@@ -225,7 +225,7 @@ namespace IdleDefense.Tests
             Assert.True(stepUntil(() => data.getGamePlayGroup().getCurrentWave() > 10, 3000));
         }
 
-        // Job 2: winning the last stage of a world opens the next world at its first wave.
+        // Winning the last stage of a world opens the next world at its first wave.
         [Fact]
         public void lastStageOfAWorldWonOpensTheNextWorld()
         {
@@ -252,7 +252,7 @@ namespace IdleDefense.Tests
             Assert.True(stepUntil(() => !SuperUI.instance.isLockInput(), 300));
         }
 
-        // Job 3: a hero's skill cast with its skill button buffs the allies and goes on cooldown;
+        // A hero's skill cast with its skill button buffs the allies and goes on cooldown;
         // with the auto-skill power-up running, skills cast with no input.
         [Fact]
         public void heroSkillCastByButtonBuffsAndCoolsDown_autoSkillCastsAlone()
@@ -288,7 +288,7 @@ namespace IdleDefense.Tests
             lAuto.use(1);
             Assert.True(stepUntil(() => !lSkill.canDoSkill(), 30));
         }
-        // Job 3: every enemy skill casts by itself, every hero's kit casts from its skill button
+        // Every enemy skill casts by itself, every hero's kit casts from its skill button
         // and goes on cooldown, and none logs a fault.
         [Fact]
         public void everyHeroAndEnemySkillCasts()
@@ -353,7 +353,7 @@ namespace IdleDefense.Tests
             Assert.DoesNotContain("Exception", lLog.ToString());
         }
 
-        // Job 22: against the server stand-in, boot gets the server's date and the game config
+        // Against the server stand-in, boot gets the server's date and the game config
         // and logs the signed-in player in; with the server down, login reports failure.
         [Fact]
         public void serverGivesDateConfigAndPlayerId_downServerFailsLogin()
@@ -374,7 +374,7 @@ namespace IdleDefense.Tests
             });
         }
 
-        // Job 25: every row of the language file reaches Lang, every id the code asks for is in
+        // Every row of the language file reaches Lang, every id the code asks for is in
         // it, and the game's labels and messages show its text.
         [Fact]
         public void labelsAndMessagesShowTheLanguageFilesText()
@@ -406,7 +406,7 @@ namespace IdleDefense.Tests
 
         private static string sourceFolder([CallerFilePath] string pThisFile = "")
         {
-            return Path.Combine(Path.GetDirectoryName(pThisFile), "..", "..", "src");
+            return Path.Combine(Path.GetDirectoryName(pThisFile), "..", "src");
         }
     }
 }

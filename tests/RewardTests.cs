@@ -8,7 +8,7 @@ using Xunit;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// Jobs 8, 13, 14, 15 and 17: chests, casino, daily check-in, objectives, courier and drops.
+    /// Chests, casino, daily check-in, objectives, courier and drops.
     /// </summary>
     public class RewardTests : GameTest
     {
@@ -40,7 +40,7 @@ namespace IdleDefense.Tests
                 .First(c => c.getType() == pType);
         }
 
-        // Job 8: a chest bought with gems takes its price and credits its rewards; without the
+        // A chest bought with gems takes its price and credits its rewards; without the
         // gems it neither opens nor takes anything.
         [Fact]
         public void chestBoughtWithGemsPaysItsRewards()
@@ -98,7 +98,7 @@ namespace IdleDefense.Tests
             Assert.Equal(opened + 1, data.getPlayTrackingGroup().totalOpenedChest);
         }
 
-        // Job 8: the free chest opens once its timer is over, costs nothing, and restarts the timer.
+        // The free chest opens once its timer is over, costs nothing, and restarts the timer.
         [Fact]
         public void freeChestOpensWhenItsTimerEndsAndRestartsIt()
         {
@@ -156,7 +156,7 @@ namespace IdleDefense.Tests
             return (RouletteStaticData)typeof(CasinoPanel).GetField("mRouletteReward", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pCasino);
         }
 
-        // Job 13: the free spin, then its cooldown; spins paid with gems; the slice the wheel
+        // The free spin, then its cooldown; spins paid with gems; the slice the wheel
         // stops on is credited; without the gems the wheel does not turn.
         [Fact]
         public void casinoFreeSpinThenGemSpinPayTheReward()
@@ -207,7 +207,7 @@ namespace IdleDefense.Tests
             Assert.Equal(spinsOfCasino, data.getObjectiveGroup().achievementsData.getDataById<AchievementData>(ID.ID_ACHI_USE_CASINO_TIMES).currentCount);
         }
 
-        // Job 14: the day's check-in reward is paid once; when the day timer ends the next day's
+        // The day's check-in reward is paid once; when the day timer ends the next day's
         // reward is offered and paid.
         [Fact]
         public void dailyCheckinPaysTheDaysRewardOnce()
@@ -267,7 +267,7 @@ namespace IdleDefense.Tests
             Assert.True(data.getObjectiveGroup().achievementsData.getDataById<AchievementData>(ID.ID_ACHI_REACH_CARD_LVL).isFinished());
         }
 
-        // Job 15: upgrading heroes fills the daily quest and an achievement; each claim pays once,
+        // Upgrading heroes fills the daily quest and an achievement; each claim pays once,
         // the all-done quest counts the quest, and the achievement moves to its next tier.
         [Fact]
         public void objectivesFilledByPlayArePaidOnceWhenClaimed()
@@ -327,7 +327,7 @@ namespace IdleDefense.Tests
             Assert.True(gems >= gemsBefore + 20);
         }
 
-        // Job 17: enemies' gold drops are collected into the gold; the courier comes after a
+        // Enemies' gold drops are collected into the gold; the courier comes after a
         // minute, a tap on it offers an egg, and the egg's reward is credited.
         [Fact]
         public void courierEggAndDropsAreCollected()

@@ -7,7 +7,7 @@ using ralderix;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// Jobs 9, 10, 11, 12 and 16: power-ups, artifacts, prestige, boss mode and offline gold.
+    /// Power-ups, artifacts, prestige, boss mode and offline gold.
     /// </summary>
     public class ProgressTests : GameTest
     {
@@ -17,7 +17,7 @@ namespace IdleDefense.Tests
             return pHost.GetComponentsInChildren<Button>(true).First(b => b.name == pName);
         }
 
-        // Job 9: a power-up used from stock, then bought with gems, runs its timer (stacking) and
+        // A power-up used from stock, then bought with gems, runs its timer (stacking) and
         // speeds the game up; the gold power-up pays its gold at once.
         [Fact]
         public void powerUpUsedFromStockOrBoughtWithGemsRunsItsTimer()
@@ -72,7 +72,7 @@ namespace IdleDefense.Tests
             }
         }
 
-        // Job 10: an artifact unlocked with runes, a slot bought with gems, a reroll paid with
+        // An artifact unlocked with runes, a slot bought with gems, a reroll paid with
         // runes and taken; the allies' bonus follows the artifact.
         [Fact]
         public void artifactUnlockedWithRunesSlotBoughtWithGemsAndRerolled()
@@ -121,7 +121,7 @@ namespace IdleDefense.Tests
             Assert.Equal(100, GameProperties.getInstance().getPickUpGoldBuff());
         }
 
-        // Job 11: prestige at stage 40 pays its runes and the bonus power-up, clears the gold and
+        // Prestige at stage 40 pays its runes and the bonus power-up, clears the gold and
         // restarts from wave 1.
         [Fact]
         public void prestigePaysRunesAndRestartsFromWaveOne()
@@ -159,7 +159,7 @@ namespace IdleDefense.Tests
             Assert.True(stepUntil(() => !SuperUI.instance.isLockInput()));
         }
 
-        // Job 12: a boss fight takes a ticket, lasts 60 s, climbs the boss's stages and pays the
+        // A boss fight takes a ticket, lasts 60 s, climbs the boss's stages and pays the
         // rewards of the stages cleared; closing the result goes back to normal mode.
         [Fact]
         public void bossFightTakesATicketAndPaysTheStagesCleared()
@@ -222,7 +222,7 @@ namespace IdleDefense.Tests
             return BigNumberAlpha.Create(GameData.getInstance().getCurrencyGroup().getCurrentGold());
         }
 
-        // Job 16: gold won in battle, the game closed for an hour: on return the popup offers the
+        // Gold won in battle, the game closed for an hour: on return the popup offers the
         // offline gold (its x2 needs an ad, never ready here) and collecting it pays it.
         [Fact]
         public void offlineGoldComputedOnReturnAndCollected()

@@ -8,7 +8,7 @@ using Xunit;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// Jobs 4-7 and 21 (PLAN.md): hero upgrade and respawn, the lineup, hero cards and offers,
+    /// Hero upgrade and respawn, the lineup, hero cards and offers,
     /// items, tutorials.
     /// </summary>
     public class HeroTests : GameTest
@@ -33,7 +33,7 @@ namespace IdleDefense.Tests
             return BigNumberAlpha.Create(currency.getCurrentGold());
         }
 
-        // Job 4: a tap on the upgrade button buys one level for its cost; without the gold it does nothing.
+        // A tap on the upgrade button buys one level for its cost; without the gold it does nothing.
         [Fact]
         public void heroUpgradedWithGoldRaisesLevelAndTakesCost()
         {
@@ -56,7 +56,7 @@ namespace IdleDefense.Tests
             Assert.False(lSlot.isCanUpgrade());
         }
 
-        // Job 4: holding the button repeats the upgrade; after 3 seconds one tick buys every level the gold
+        // Holding the button repeats the upgrade; after 3 seconds one tick buys every level the gold
         // covers and pays each of them.
         [Fact]
         public void heroUpgradeHeldGoesAllInAndPaysEveryLevel()
@@ -94,7 +94,7 @@ namespace IdleDefense.Tests
             Assert.False(currency.canPayGold(lHero.getUpgradeCost()));
         }
 
-        // Job 4: a dead hero leaves its slot and comes back after its respawn time.
+        // A dead hero leaves its slot and comes back after its respawn time.
         [Fact]
         public void deadHeroRespawnsAfterItsTime()
         {
@@ -132,7 +132,7 @@ namespace IdleDefense.Tests
             return null;
         }
 
-        // Job 5: a hero chosen in the characters panel and sent to a slot joins the lineup and the
+        // A hero chosen in the characters panel and sent to a slot joins the lineup and the
         // battle when the panel closes (the equip tutorial, which a new hero launches, is done).
         [Fact]
         public void heroesEquippedToSlotsJoinTheBattle()
@@ -200,7 +200,7 @@ namespace IdleDefense.Tests
             return lCopies;
         }
 
-        // Job 6: a daily hero offer in the store, bought with gems, takes the shown price, gives the
+        // A daily hero offer in the store, bought with gems, takes the shown price, gives the
         // hero its cards (a locked hero is unlocked, ranks follow the copies) and raises the price;
         // short of gems nothing is given.
         [Fact]
@@ -258,7 +258,7 @@ namespace IdleDefense.Tests
             Assert.Equal("3", lRank.text);
         }
 
-        // Job 7: item pieces give a hero its item, equipped with its bonus; in the item board crystals
+        // Item pieces give a hero its item, equipped with its bonus; in the item board crystals
         // level it up, and pieces with crystals rank it up; short of either nothing changes.
         [Fact]
         public void itemPiecesEquipAndCrystalsLevelAndRankItUp()
@@ -304,7 +304,7 @@ namespace IdleDefense.Tests
             Assert.Equal(2, lItem.getStar());
         }
 
-        // Job 21: a new game's first item piece launches the receive-item tutorial: it leads to the
+        // A new game's first item piece launches the receive-item tutorial: it leads to the
         // heroes panel, the hero who got the item and its slot, and is recorded once done.
         [Fact]
         public void firstItemPieceLeadsThroughTheReceiveItemTutorial()
@@ -328,7 +328,7 @@ namespace IdleDefense.Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // Job 21: a new game leads through the intro, the first skill cast and the first upgrade, each
+        // A new game leads through the intro, the first skill cast and the first upgrade, each
         // raising StartTutorialEvent and recorded in TutGroup when done; a finished step isn't run again.
         [Fact]
         public void newGameRunsTheFirstTutorialsOnce()

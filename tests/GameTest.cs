@@ -8,7 +8,7 @@ using Xunit;
 namespace IdleDefense.Tests
 {
     /// <summary>
-    /// Base of the job tests: starts the game as the start program does (its scenes, the player's
+    /// Base of the game tests: starts the game as the start program does (its scenes, the player's
     /// tap on the loading screen) on a fresh engine and save folder. No game server runs here: the
     /// server address points at a closed port on this machine.
     /// </summary>
