@@ -65,7 +65,7 @@ namespace IdleDefense
         /// </summary>
         private void OnEnable()
         {
-            if (LogicGeneral.checkReachStage(LogicGeneral.calcStage(399)))
+            if (LogicGeneral.checkReachStage(LogicGeneral.calcStage(GameConstants.MIN_RESETABLE_WAVE)))
             {
                 this.mResetNote.enabled = false;
                 this.buttonReset.enabled = true;
@@ -135,7 +135,7 @@ namespace IdleDefense
 
             // The shown stage is one less than the threshold stage, matching the completed stage
             // count used in the reset summary.
-            this.mResetNote.text = string.Format("Available at stage {0}", LogicGeneral.calcStage(399) - 1);
+            this.mResetNote.text = string.Format("Available at stage {0}", LogicGeneral.calcStage(GameConstants.MIN_RESETABLE_WAVE) - 1);
         }
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace IdleDefense
                 return;
             }
             
-            if (LogicGeneral.checkReachStage(LogicGeneral.calcStage(399)))
+            if (LogicGeneral.checkReachStage(LogicGeneral.calcStage(GameConstants.MIN_RESETABLE_WAVE)))
             {
                 this.mResetNote.enabled = false;
                 this.buttonReset.enabled = true;

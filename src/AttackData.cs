@@ -139,10 +139,9 @@ namespace IdleDefense
             // Caps the attack-speed bonus at 300%: the interval may shrink to at most base / 4.
             // For example, a base of 2.0 gives a floor of 0.5, and any value at or below zero is
             // also replaced by that floor.
-            float num = 300f;
-            if (this.mAttackSpeed <= 0f || this.mBaseAttackSpeed * 100f / this.mAttackSpeed > 100f + num)
+            if (this.mAttackSpeed <= 0f || this.mBaseAttackSpeed * 100f / this.mAttackSpeed > 100f + GameConstants.MAXIMUM_ATTACK_SPEED_BUFF)
             {
-                this.mAttackSpeed = this.mBaseAttackSpeed / (1f + num / 100f);
+                this.mAttackSpeed = this.mBaseAttackSpeed / (1f + GameConstants.MAXIMUM_ATTACK_SPEED_BUFF / 100f);
             }
         }
 

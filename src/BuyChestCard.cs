@@ -124,7 +124,7 @@ namespace IdleDefense
             mChestType = pRewardSetType;
             if (mChestType == 2)
             {
-                mGemCost = 1000;
+                mGemCost = GameConstants.CHEST_GOLDEN_COST;
                 mImgChestIcon.sprite = SpritesCollection.instance.GetOtherIcon("iconChestGolden");
                 mTxtChestName.text = "Golden";
                 mTxtGemCost.text = mGemCost.ToString();
@@ -132,7 +132,7 @@ namespace IdleDefense
             }
             else if (mChestType == 1)
             {
-                mGemCost = 300;
+                mGemCost = GameConstants.CHEST_SILVER_COST;
                 mImgChestIcon.sprite = SpritesCollection.instance.GetOtherIcon("iconChestSilver");
                 mTxtChestName.text = "Silver";
                 mTxtGemCost.text = mGemCost.ToString();
@@ -140,7 +140,7 @@ namespace IdleDefense
             }
             else if (mChestType == 3)
             {
-                mGemCost = 200;
+                mGemCost = GameConstants.CHEST_ITEM_COST;
                 mImgChestIcon.sprite = SpritesCollection.instance.GetOtherIcon("iconChestItem");
                 mTxtChestName.text = "Item";
                 mTxtGemCost.text = mGemCost.ToString();
@@ -151,7 +151,7 @@ namespace IdleDefense
             }
             else if (mChestType == 0)
             {
-                mGemCost = 100;
+                mGemCost = GameConstants.CHEST_WOODEN_COST;
                 mImgChestIcon.sprite = SpritesCollection.instance.GetOtherIcon("iconChestWooden");
                 mTxtChestName.text = "Wooden";
                 mTxtGemCost.text = mGemCost.ToString();

@@ -32,7 +32,7 @@ namespace IdleDefense
         {
             // When locked, no coroutine starts, so the message and button stay fixed until the
             // next enable.
-            if ((!GameData.getInstance().getTutGroup().isReadyOrComplete(new int[] { 8, 7 })))
+            if ((!GameData.getInstance().getTutGroup().isReadyOrComplete(new int[] { TutGroup.TUT_FREE_CHEST, TutGroup.TUT_POWER_UP })))
             {
                 mTxtQuantity.SetActive(false);
                 mBtnOpen.SwitchGreenButtonColor_M(false);

@@ -19,13 +19,13 @@ namespace IdleDefense
             LogicGeneral.dropCrystal(this);
 
             var objectiveGroup = gameData.getObjectiveGroup();
-            objectiveGroup.addAchievementCount(5, 1);
+            objectiveGroup.addAchievementCount(ID.ID_ACHI_KILL_ENEMIES, 1);
             // Bosses also count toward boss achievements, daily quests and tracking, on top of the
             // general kill count.
             if (getData().isBoss())
             {
-                objectiveGroup.addAchievementCount(13, 1);
-                objectiveGroup.addDailyQuestCount(4, 1);
+                objectiveGroup.addAchievementCount(ID.ID_ACHI_KILL_BOSSES, 1);
+                objectiveGroup.addDailyQuestCount(ID.ID_DAILY_Q_KILL_BOSSES, 1);
 
                 gameData.getPlayTrackingGroup().bossKillCount++;
             }

@@ -1028,11 +1028,11 @@ namespace IdleDefense
             // actually differs from the previous wave's stage.
             if (oldStageValue != newStageValue)
             {
-                mObjectiveGroup.setAchievementCount(4, newStageValue);
+                mObjectiveGroup.setAchievementCount(ID.ID_ACHI_REACH_STAGE, newStageValue);
                 mRGame.getEventDispatcher().raise(new StageChangeEvent() { currentStage = newStageValue });
                 if (LogicGeneral.checkReachStage(30))
                 {
-                    TutorialManager.getInstance().launch(8, 4f);
+                    TutorialManager.getInstance().launch(TutGroup.TUT_FREE_CHEST, 4f);
                 }
                 if (newStageValue > mGamePlayGroup.getHighestStage())
                 {
@@ -1110,9 +1110,9 @@ namespace IdleDefense
                     RFirebaseManager.analytics.LogEvent("lost_first_time", new Parameter("stage", stage));
                 }
                 mRGame.getEventDispatcher().raise(new LostTreeEvent());
-                if (LogicGeneral.checkReachWave(399) && mGamePlayGroup.getResetTimes() == 0)
+                if (LogicGeneral.checkReachWave(GameConstants.MIN_RESETABLE_WAVE) && mGamePlayGroup.getResetTimes() == 0)
                 {
-                    TutorialManager.getInstance().launch(5, 1f);
+                    TutorialManager.getInstance().launch(TutGroup.TUT_GO_HOME, 1f);
                 }
             }
         }
@@ -1202,7 +1202,7 @@ namespace IdleDefense
                 }
                 if (pWin)
                 {
-                    mObjectiveGroup.addDailyQuestCount(3, 1);
+                    mObjectiveGroup.addDailyQuestCount(ID.ID_DAILY_Q_BEAT_STAGES, 1);
                 }
             }
         }
@@ -1225,8 +1225,8 @@ namespace IdleDefense
             mRewardGroup.receivedRune();
             mGameData.prestige();
             mSecondsToChangeStage = SECONDS_TO_SWITCH_STAGE;
-            mObjectiveGroup.addAchievementCount(7, 1);
-            mObjectiveGroup.addDailyQuestCount(2, 1);
+            mObjectiveGroup.addAchievementCount(ID.ID_ACHI_RESET_TIMES, 1);
+            mObjectiveGroup.addDailyQuestCount(ID.ID_DAILY_Q_GO_HOME, 1);
             mPlayTrackingGroup.bossKillCount = 0;
             mGameData.saveGame();
             if (RFirebaseManager.analytics != null)
@@ -1261,8 +1261,8 @@ namespace IdleDefense
             }
             if (resets == 1)
             {
-                TutorialManager.getInstance().launch(6, 1f);
-                TutorialManager.getInstance().launch(7, 3f);
+                TutorialManager.getInstance().launch(TutGroup.TUT_AFTER_GO_HOME, 1f);
+                TutorialManager.getInstance().launch(TutGroup.TUT_POWER_UP, 3f);
             }
         }
 

@@ -148,13 +148,13 @@ namespace IdleDefense
             iKCheckFreeSpinCasino();
 
             // Characters button is greyed out until tutorial 2 or 3 is ready or complete.
-            if (!mGameData.getTutGroup().isReadyOrComplete(new int[2] { 2, 3 }))
+            if (!mGameData.getTutGroup().isReadyOrComplete(new int[2] { TutGroup.TUT_EQUIP_HERO, TutGroup.TUT_RECIEVE_ITEM }))
             {
                 enableButton(btnCharactersPanel, false);
             }
             // Artifacts button is unlocked by tutorial 5 or 6, any prior reset, or reaching the
             // stage for wave 399; onStageChanged can unlock it later.
-            if (mGameData.getTutGroup().isReadyOrComplete(new int[2] { 5, 6 }) || mGameData.getGamePlayGroup().getResetTimes() > 0 || LogicGeneral.checkReachStage(LogicGeneral.calcStage(399)))
+            if (mGameData.getTutGroup().isReadyOrComplete(new int[2] { TutGroup.TUT_GO_HOME, TutGroup.TUT_AFTER_GO_HOME }) || mGameData.getGamePlayGroup().getResetTimes() > 0 || LogicGeneral.checkReachStage(LogicGeneral.calcStage(GameConstants.MIN_RESETABLE_WAVE)))
             {
                 mEnableArtifactBtn = true;
             }
@@ -330,7 +330,7 @@ namespace IdleDefense
             {
                 // Even with a spin ready, the casino stays hidden until tutorial 8 or 7 is ready
                 // or complete.
-                if (!mGameData.getTutGroup().isReadyOrComplete(new int[2] { 8, 7 }))
+                if (!mGameData.getTutGroup().isReadyOrComplete(new int[2] { TutGroup.TUT_FREE_CHEST, TutGroup.TUT_POWER_UP }))
                 {
                     btnCasino.SetActive(false);
                     Invoke(METHOD_CHECKING_FREE_SPIN, 5);
@@ -542,7 +542,7 @@ namespace IdleDefense
         {
             // Unlocks artifacts once when the stage reaches that of wave 399; the flag keeps it
             // from repeating.
-            if(e.currentStage >= LogicGeneral.calcStage(399))
+            if(e.currentStage >= LogicGeneral.calcStage(GameConstants.MIN_RESETABLE_WAVE))
             {
                 if (!mEnableArtifactBtn)
                 {

@@ -86,7 +86,7 @@ namespace IdleDefense {
 
       // Scales the intro relative to a 1920-wide reference; a camera 960 wide gives 100 * 960 /
       // 1920 = 50.
-      float scale = 100 * camSize.x / 1920;
+      float scale = 100 * camSize.x / GameConstants.SCREEN_DESIGN_WIDTH;
       pIntro.transform.localScale = new Vector3(scale, scale);
 
       // The callback deactivates this object, which also triggers OnDisable and resets timeScale.

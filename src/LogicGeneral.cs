@@ -452,7 +452,7 @@ namespace IdleDefense
         {
             
             // The daily gift opens at stage 20, or for anyone who has reset at least once.
-            if (checkReachStage(20) || GameData.getInstance().getGamePlayGroup().getResetTimes() > 0)
+            if (checkReachStage(GameConstants.MIN_STAGE_TO_SHOW_CHECKIN) || GameData.getInstance().getGamePlayGroup().getResetTimes() > 0)
             {
                 return true;
             }

@@ -132,9 +132,9 @@ namespace IdleDefense
 			}
 
 			// A boss-unlock reward (type 18) triggers tutorial 10, but only from stage 200 on.
-			if(rewardType == 18 && LogicGeneral.checkReachStage(200))
+			if(rewardType == ID.REWARD_TYPE_UNLOCK_BIG_BOSS && LogicGeneral.checkReachStage(GameConstants.STAGE_TO_UNLOCK_BOSS_MODE))
 			{
-				TutorialManager.getInstance().launch(10, 1);
+				TutorialManager.getInstance().launch(TutGroup.TUT_UNLOCK_BOSS_MODE, 1);
 			}
 		}
 

@@ -414,7 +414,7 @@ namespace IdleDefense
 		{
 			foreach(MilestoneData data in milestonesData.getChildDatas())
 			{
-				if(data.rewardType == 18 && data.rewardId == pBossId)
+				if(data.rewardType == ID.REWARD_TYPE_UNLOCK_BIG_BOSS && data.rewardId == pBossId)
 				{
 					return data.stage;
 				}

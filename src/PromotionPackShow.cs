@@ -122,15 +122,15 @@ namespace IdleDefense
             CurrencyGroup currencyGroup = GameData.getInstance().getCurrencyGroup();
             if (e.chestType == ChestType.COMMON)
             {
-                mustTriggerPromotion = !currencyGroup.canPayGem(BigNumberAlpha.Create(100));
+                mustTriggerPromotion = !currencyGroup.canPayGem(BigNumberAlpha.Create(GameConstants.CHEST_WOODEN_COST));
             }
             else if (e.chestType == ChestType.RARE)
             {
-                mustTriggerPromotion = !currencyGroup.canPayGem(BigNumberAlpha.Create(300));
+                mustTriggerPromotion = !currencyGroup.canPayGem(BigNumberAlpha.Create(GameConstants.CHEST_SILVER_COST));
             }
             else if (e.chestType == ChestType.EPIC)
             {
-                mustTriggerPromotion = !currencyGroup.canPayGem(BigNumberAlpha.Create(1000));
+                mustTriggerPromotion = !currencyGroup.canPayGem(BigNumberAlpha.Create(GameConstants.CHEST_GOLDEN_COST));
             }
             if (mustTriggerPromotion)
             {

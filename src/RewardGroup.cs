@@ -373,7 +373,7 @@ namespace IdleDefense
             switch (pId)
             {
                 case 0:
-                    GameData.getInstance().getObjectiveGroup().addDailyQuestCount(5, 1);
+                    GameData.getInstance().getObjectiveGroup().addDailyQuestCount(ID.ID_DAILY_Q_FREE_CHESTS, 1);
                     mWoodenChestBuyCount.addValue(1);
                     if (pFree)
                     {

@@ -19,7 +19,7 @@ namespace IdleDefense
         public TicketGroup(int pId)
             : base(pId)
         {
-            int maxTicket = 5, secondPerTicket = 2 * 3600;
+            int maxTicket = GameConstants.MAXIMUM_TICKET, secondPerTicket = 2 * 3600;
 
             mTicketQuantity = addData(IntegerData.create(0, maxTicket));
             mTicketCountdown = addData(new TimerTask(1, RGame.getInstance().getTimerTaskManager()));
@@ -62,8 +62,8 @@ namespace IdleDefense
 
         public bool isMaxTicket()
         {
-            // The literal 5 must stay in step with maxTicket in the constructor.
-            return getTotalTickets() >= 5;
+            // Reads the same cap, GameConstants.MAXIMUM_TICKET, as maxTicket in the constructor.
+            return getTotalTickets() >= GameConstants.MAXIMUM_TICKET;
         }
 
         public bool useTicket()
@@ -73,7 +73,7 @@ namespace IdleDefense
                 mTicketQuantity.addValue(-1);
                 // Starts the timer only when it is idle, so using several tickets does not reset a
                 // countdown already in progress.
-                if (getTotalTickets() < 5 && !mTicketCountdown.isRunning())
+                if (getTotalTickets() < GameConstants.MAXIMUM_TICKET && !mTicketCountdown.isRunning())
                 {
                     mTicketCountdown.start(2 * 3600);
                 }
