@@ -384,7 +384,7 @@ namespace IdleDefense
                         Reward rewardByStage = rewardById.getRewardByStage(num, this.mMaxStagePassed.getValue());
                         if (rewardByStage != null)
                         {
-                            RewardWillShow rewardWillShow = LogicGeneral.collectRewards(rewardByStage.rewardType, (float)rewardByStage.rewardAmount, rewardByStage.rewardId, true, (Transform)null, false, true);
+                            RewardWillShow rewardWillShow = LogicGeneral.collectRewards(rewardByStage.rewardType, rewardByStage.rewardAmount, rewardByStage.rewardId, true, null, false, true);
                             if (rewardWillShow != null)
                             {
                                 list2.Add(rewardWillShow);
@@ -398,7 +398,7 @@ namespace IdleDefense
                 {
                     for (int j = 0; j < count; j++)
                     {
-                        LogicGeneral.collectRewards(list2[j], true, (Transform)null, false);
+                        LogicGeneral.collectRewards(list2[j], true, null, false);
                     }
                     return list2;
                 }

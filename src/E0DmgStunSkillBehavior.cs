@@ -51,7 +51,7 @@ namespace IdleDefense
 		public override Rect getEffectRange ()
 		{
 			Vector3 position = base.getCharacter ().transform.position;
-			Vector2 ellipseRange = LogicGeneral.getEllipseRange ((float)((double)base.getSkillData ().getAoe ()));
+			Vector2 ellipseRange = LogicGeneral.getEllipseRange (base.getSkillData ().getAoe ());
 			return new Rect (position.x, position.y, ellipseRange.x, ellipseRange.y);
 		}
 
@@ -105,7 +105,7 @@ namespace IdleDefense
 			}
 			GameCharacterController character = base.getCharacter ();
 			Vector3 position = character.transform.position + new Vector3 (num, 0f, 0f);
-			Vector2 ellipseRange = LogicGeneral.getEllipseRange ((float)((double)base.getSkillData ().getAoe ()));
+			Vector2 ellipseRange = LogicGeneral.getEllipseRange (base.getSkillData ().getAoe ());
 			List<GameCharacterController> opponentArmy = character.getOpponentArmy ();
 			int count = opponentArmy.Count;
 			for (int i = 0; i < count; i++) {

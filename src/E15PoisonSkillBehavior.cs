@@ -112,7 +112,7 @@ namespace IdleDefense
 			GameCharacterController character = base.getCharacter ();
 			SkillData skillData = base.getSkillData ();
 			Vector3 position = character.transform.position + new Vector3 (num, 0f, 0f);
-			Vector2 ellipseRange = LogicGeneral.getEllipseRange ((float)((double)skillData.getAoe ()));
+			Vector2 ellipseRange = LogicGeneral.getEllipseRange (skillData.getAoe ());
 			List<GameCharacterController> opponentArmy = character.getOpponentArmy ();
 			// Half the arc on each side of the facing direction, so an arc of 60 covers -30° to
 			// 30°.

@@ -331,7 +331,7 @@ namespace IdleDefense
                 pTab.background.sprite = this.mSpriteActiveTab;
                 RectTransform component = pTab.background.GetComponent<RectTransform>();
                 Vector2 sizeDelta = component.sizeDelta;
-                component.sizeDelta = new Vector2(sizeDelta.x, (float)this.mHeightActiveTab);
+                component.sizeDelta = new Vector2(sizeDelta.x, this.mHeightActiveTab);
                 pTab.background.GetComponentInChildren<Text>().color = this.mColorActiveText;
             }
             else
@@ -339,7 +339,7 @@ namespace IdleDefense
                 pTab.background.sprite = this.mSpriteInactiveTab;
                 RectTransform component2 = pTab.background.GetComponent<RectTransform>();
                 Vector2 sizeDelta2 = component2.sizeDelta;
-                component2.sizeDelta = new Vector2(sizeDelta2.x, (float)this.mHeightInactiveTab);
+                component2.sizeDelta = new Vector2(sizeDelta2.x, this.mHeightInactiveTab);
                 pTab.background.GetComponentInChildren<Text>().color = this.mColorInactiveText;
             }
         }
