@@ -10,11 +10,11 @@ namespace IdleDefense
             GameData gameData = GameData.getInstance();
 
             gameData.getGamePlayGroup().onGoldReceivedInBattle();
-            var gameObject = LogicGeneral.dropItem(this);
+            var droppedItems = LogicGeneral.dropItem(this);
             // Only shows a notice when items really dropped; a null or empty result is skipped.
-            if (gameObject != null && gameObject.Count > 0)
+            if (droppedItems != null && droppedItems.Count > 0)
             {
-                MenuScene.instance.showNewItemsNotification(gameObject, null);
+                MenuScene.instance.showNewItemsNotification(droppedItems, null);
             }
             LogicGeneral.dropCrystal(this);
 

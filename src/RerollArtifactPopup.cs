@@ -109,7 +109,7 @@ namespace IdleDefense
         /// The first artifact is the one held now, the second the rerolled one. Positions, buttons
         /// and icons are reset because the popup is reused.
         /// </summary>
-        internal void setInfo(ArtifactData pSrtifact1, ArtifactData pArtifact2, ArtifactCard pSelectedCard)
+        internal void setInfo(ArtifactData pArtifact1, ArtifactData pArtifact2, ArtifactCard pSelectedCard)
         {
             mItem1.transform.position = mDefaultCurrentCardPos;
             mItem2.transform.position = mDefaultNewCardPos;
@@ -120,7 +120,7 @@ namespace IdleDefense
             this.mItem2.SetActive(false);
             this.mItem1.SetActive(false);
             mSelectedArtifactCard = pSelectedCard;
-            mCurrentData = pSrtifact1;
+            mCurrentData = pArtifact1;
             mNewData = pArtifact2;
             mImgIcon1.sprite = mCurrentData.getIcon();
             mTxtName1.text = mCurrentData.getName();
