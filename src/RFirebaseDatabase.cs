@@ -79,7 +79,7 @@ namespace IdleDefense
 					{
 						string obj = string.Empty;
 						lastReadFailed = !task.IsCompleted || task.IsFaulted || task.IsCanceled;
-						if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled && task.Result.Value != null)
+						if (!lastReadFailed && task.Result.Value != null)
 						{
 							obj = task.Result.Value.ToString();
 						}

@@ -33,10 +33,11 @@ namespace IdleDefense
                 long timeReset = secondCalc.Value;
 
                 int totalTicketNeedToAdd = getTotalTickets() + ticketResult;
-                // Clamp so offline time can never push the count past the cap; a count already above it is kept.
+                // Clamp so offline time can never push the count past the cap; a count already above
+                // it is kept.
                 if (totalTicketNeedToAdd > maxTicket)
                 {
-                    totalTicketNeedToAdd = getTotalTickets() > maxTicket ? getTotalTickets() : maxTicket;
+                    totalTicketNeedToAdd = System.Math.Max(getTotalTickets(), maxTicket);
                 }
                 mTicketQuantity.setValue(totalTicketNeedToAdd);
                 #endregion

@@ -21,8 +21,8 @@ namespace IdleDefense
 
         protected override IEnumerator iEProcess()
         {
-            // The coroutine waits for the troop button to open the characters panel before the scene is
-            // hidden.
+            // The coroutine waits for the troop button to open the characters panel before the
+            // scene is hidden.
             Time.timeScale = 0f;
             //begins
             mTutorialScene.setSceneVisible(true).hideAll();
