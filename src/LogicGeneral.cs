@@ -1151,9 +1151,10 @@ namespace IdleDefense
 			BigNumberAlpha damage = ad.getDamage();
 			BigNumberAlpha newDmg = LogicGeneral.calcBonusValue(damage, artifactBonus, itemBonus, ArtifactBonusHelper.ArtifactBonusID.ATK_HERO , ad.isMelee() ? ArtifactBonusHelper.ArtifactBonusID.ATK_MELEE : ArtifactBonusHelper.ArtifactBonusID.ATK_RANGE);
 			float critChance = pCharacter.getCritChance();
-			// critDmg is (bonus-scaled 1 − 100) · 1.5, and averageDmg then applies critChance% of
-			// the extra (critDmg − 100)%.
-			float critDmg = (LogicGeneral.calcBonusValue(1, artifactBonus, itemBonus, ArtifactBonusHelper.ArtifactBonusID.CRITICAL_HITUP) - 100) * 1.5f;
+			// critDmg is a crit's damage in percent: twice the damage, raised by the crit damage
+			// bonus, as AttackData.setDamage makes it. averageDmg then applies critChance% of the
+			// extra (critDmg − 100)%.
+			float critDmg = LogicGeneral.calcBonusValue(200, artifactBonus, itemBonus, ArtifactBonusHelper.ArtifactBonusID.CRITICAL_HITUP);
 			BigNumberAlpha averageDmg = newDmg * (1 + (critChance * (critDmg - 100) / 10000));
 			BigNumberAlpha dps = averageDmg / attackSpeed;
 			return dps;

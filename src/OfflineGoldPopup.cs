@@ -125,15 +125,15 @@ namespace IdleDefense
         }
 
         /// <summary>
-        /// Sets mSelected before the ad so that closing the panel does not collect the gold unless
-        /// the ad callback does.
+        /// Sets mSelected before a ready ad so that closing the panel does not collect the gold
+        /// unless the ad callback does.
         /// </summary>
         private void btnX2ByAd_Pressed()
         {
-            mSelected = true;
             var adManager = AdManager.getInstance();
             if (adManager.isAdReady())
             {
+                mSelected = true;
                 adManager.showVideoAd((callback) => {
                     // The gold is doubled in place on the stored value before the event is raised.
                     mOfflineGold.Multiply(BigNumberAlpha.Two);

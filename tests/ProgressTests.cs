@@ -252,10 +252,16 @@ namespace IdleDefense.Tests
             step();
             Assert.True(popup.gameObject.activeSelf);
             Assert.Null(paid);
-            button(popup, "mBtnConfirm").onClick.Invoke();
+            // With no ad ready, x2 did nothing: closing with the back button collects, as confirm does.
+            popup.hidePanel();
             Assert.True(paid.CompareTo(0) > 0);
             Assert.True(stepUntil(() => gold().CompareTo(before + paid) >= 0));
             Assert.False(popup.gameObject.activeSelf);
+
+            // The team's crits add to the gold it earns away (bonuses of the reopened game's data).
+            BigNumberAlpha plain = LogicGeneral.calcOfflineGold(3600, 1, false);
+            GameData.getInstance().getArtifactGroup().getAlliesArtifactBonus().setAttribute(ID.BUFF_CRIT_CHANCE, 20f);
+            Assert.True(LogicGeneral.calcOfflineGold(3600, 1, false).CompareTo(plain) > 0);
         }
     }
 }
