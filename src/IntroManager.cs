@@ -27,14 +27,13 @@ namespace IdleDefense {
     }
 
     public void setWorldInfo(Vector2 pWorldInfo, int pGameMode) {
+      mCurrentMode = pGameMode;
       // The first call always plays intro 0 regardless of world, because the static flag survives
       // scene reloads; after that only a change of world index (x) triggers an intro.
       if (mJustStartedGame || pWorldInfo.x != mCurrentWorld.x) {
         playNewWorldIntro((int)pWorldInfo.x);
       }
 
-      // Assigned after the intro call, so playNewWorldIntro sees the previous mode, not pGameMode.
-      mCurrentMode = pGameMode;
       mCurrentWorld = pWorldInfo;
     }
 
