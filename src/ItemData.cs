@@ -88,7 +88,7 @@ namespace IdleDefense
 		{
 			BuffData buff = this.getBaseBuffData();
 			
-			setRealData(getBasePower(), buff);
+			setRealData(LogicGeneral.calcBonusValue(getBasePower(), pPerentage, true), buff);
 		}
 
 		public override void updateRealAtt(bool pForce = false)
