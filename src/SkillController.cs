@@ -264,11 +264,11 @@ namespace IdleDefense
 				// A cast time of zero or less shows the aura for the skill's full duration and
 				// finishes the cast at once.
 				this.mSkillAura.disappearDelay(pCastSkillSeconds <= 0 ? pSkillData.getDuration() : pCastSkillSeconds);
-				this.mCastingSkillSecondRemain = pCastSkillSeconds;
-				if (mCastingSkillSecondRemain <= 0)
-				{
-					onSkillCastFinished();
-				}
+			}
+			this.mCastingSkillSecondRemain = pCastSkillSeconds;
+			if (mCastingSkillSecondRemain <= 0)
+			{
+				onSkillCastFinished();
 			}
 		}
 
